@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using UF;
 
 /// <summary>
 /// Screen holder for the weapon and supply view. It builds the UI references and click handlers
@@ -354,7 +353,7 @@ public class WeaponUIHolder: UFUIHolder<WeaponUIHolder>
 
         UIEventListener.Get(back).onClick = go => {
 
-           new UF.UFAction("Action_HistroyBack").Dispatch();
+           new UFAction("Action_HistroyBack").Dispatch();
 
         };
      
