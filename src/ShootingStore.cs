@@ -502,7 +502,7 @@ public class ShootingStore : UFStore<ShootingStore>
 
         // The sky light is set only at the Start run level; any other sky value leaves the light
         // as it was.
-        if ((int)AIContext.Instance.runLevel == (int)AIContext.RunLevel.Start)
+        if ((int)AIContext.Instance.runLevel == (int)RunLevel.Start)
         {
             if (mim.sky == "dusk")
             {

@@ -18,14 +18,14 @@ public class UIDragDropItem : MonoBehaviour
     {
         if (!enabled) return;
         if (OnDragFinish != null) OnDragFinish(gameObject);
-        UIDragDropRoot.DragingItem = null;
     }
 }
 
 public class UIDragDropRoot : MonoBehaviour
 {
     /// <summary>
-    /// The object being dragged, or null.
+    /// The object of the last drag. It stays set after the drag ends: the cancel action sent by
+    /// OnDragFinish is queued and reads it, with the object's drop position, when it runs.
     /// </summary>
     public static GameObject DragingItem;
 }

@@ -1,6 +1,5 @@
 // Stands in for NGUI's UIAnchor, UIStretch, UIFollowTarget and UICamera (NGUI 3.x).
 // Nothing is laid out or rendered: they hold their values.
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UIAnchor : MonoBehaviour
@@ -22,28 +21,19 @@ public class UIFollowTarget : MonoBehaviour
 }
 
 /// <summary>
-/// Put on the UI camera's object. currentCamera is the camera of the last UICamera made, as NGUI's
-/// is the camera of the last event; mainCamera is the camera of the first live UICamera.
+/// NGUI's event camera. Input here is sent straight to the objects, so the camera of the last event
+/// is the UI camera: the camera of the first UICamera in the scene, or the main camera if none.
 /// </summary>
 public class UICamera : MonoBehaviour
 {
-    static List<UICamera> list = new List<UICamera>();
-
-    public static Camera currentCamera;
+    public static Camera currentCamera { get { return mainCamera; } }
 
     public static Camera mainCamera
     {
-        get { return list.Count > 0 ? list[0].GetComponent<Camera>() : null; }
-    }
-
-    void Awake()
-    {
-        list.Add(this);
-        currentCamera = GetComponent<Camera>();
-    }
-
-    void OnDestroy()
-    {
-        list.Remove(this);
+        get
+        {
+            UICamera ui = FindObjectOfType<UICamera>();
+            return ui != null ? ui.GetComponent<Camera>() : Camera.main;
+        }
     }
 }

@@ -10,13 +10,13 @@ using System.Text.Json;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Advances the world one fixed step at a time. The scene table holds, for each scene name, the
-	/// script components that the scene carries; loading a scene adds them to a new object.
+	/// Advances the world one fixed step at a time. The scene table holds, for each scene name, what
+	/// builds the objects and script components that the scene carries.
 	/// </summary>
 	public static class Engine
 	{
 		public const float Step = 1f / 30f;
-		public static Dictionary<string, Type[]> Scenes = new Dictionary<string, Type[]>();
+		public static Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
 		internal static List<GameObject> objects = new List<GameObject>();
 		internal static List<Object> destroyQueue = new List<Object>();
 		internal static List<AsyncOperation> loads = new List<AsyncOperation>();
@@ -113,10 +113,8 @@ namespace UnityEngine
 		{
 			foreach (var go in objects.Where(e => e.transform.parent == null && !e.keepOnLoad).ToList()) DestroyNow(go);
 			Application.loadedLevelName = name;
-			Type[] types;
-			if (!Scenes.TryGetValue(name, out types)) return;
-			var scene = new GameObject(name);
-			foreach (var t in types) scene.AddComponent(t);
+			Action build;
+			if (Scenes.TryGetValue(name, out build)) build();
 		}
 	}
 

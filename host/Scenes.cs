@@ -1,0 +1,51 @@
+// The scene table: what each scene carries, as the Unity editor would have laid it out. The tests
+// load the same scenes.
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void Fill()
+	{
+		Engine.Scenes["Menu"] = Engine.Scenes["Menu_Low"] = MenuScene;
+		Engine.Scenes["Main"] = Engine.Scenes["Main_Low"] = MainScene;
+	}
+
+	static void MenuScene()
+	{
+		// The weapon screen's drop targets are found by their tags.
+		Tag("UIRoot/UI_weapon01/showman/gunbox01", "HandgunBox", 0);
+		Tag("UIRoot/UI_weapon01/showman/gunbox02", "OtherGunBox1", 2);
+		Tag("UIRoot/UI_weapon01/showman/supportbox01", "SupportBox1", 4);
+		Tag("UIRoot/UI_weapon01/showman/supportbox02", "SupportBox2", 6);
+		var scene = new GameObject(Application.loadedLevelName);
+		scene.AddComponent<UIRouterFilterTiming>();
+		scene.AddComponent<TickManager>();
+		scene.AddComponent<FluxMenu>();
+	}
+
+	static void MainScene()
+	{
+		var hero = new GameObject("Hero") { tag = "Hero" };
+		hero.AddComponent<Rigidbody>();
+		hero.AddComponent<HeroAnimation>();
+		hero.AddComponent<BattleAgent>();
+		new GameObject("__GameInit").AddComponent<GameInit>().enabled = false;
+		var scene = new GameObject(Application.loadedLevelName);
+		scene.AddComponent<UIRouterFilterTiming>();
+		scene.AddComponent<TickManager>();
+		scene.AddComponent<SkyColorManager>();
+		scene.AddComponent<MapGenerater>();
+		var ai = scene.AddComponent<AIContext>();
+		ai.Hero = hero;
+		ai.MonsterPrefab = (GameObject)Resources.Load("Prefab/Monster");
+		ai.MonsterHpPrefab = (GameObject)Resources.Load("UIPart/MonsterHp");
+		ai.MonsterHUDPrefab = (GameObject)Resources.Load("UIPart/MonsterHUD");
+	}
+
+	static void Tag(string path, string tag, float x)
+	{
+		var go = GameObject.Find(path);
+		go.tag = tag;
+		go.transform.position = new Vector3(x, 0, 0);
+	}
+}
