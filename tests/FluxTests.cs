@@ -15,6 +15,7 @@ public class FluxTests : World
 	[Fact]
 	public void SecondNavigationInsideCooldownIsDroppedButNotFilterPasses()
 	{
+		if (Isolated()) return;
 		new UFAction("Action_ShowWindow").AddProp("currentShow", "UI_main01").Dispatch();
 		Engine.Frame();
 		new UFAction("Action_ShowDialog").AddProp("currentShow", "UI_setting01").Dispatch();
@@ -31,6 +32,7 @@ public class FluxTests : World
 	[Fact]
 	public void LowQualityLoadsTheLowScenes()
 	{
+		if (Isolated()) return;
 		GameLevel.Instance.gameLevelType = GameLevelType.Low;
 		new UFAction("Action_Loading").AddProp("sceneName", "Main").NotFilter().Dispatch();
 		new UFAction("Action_Loading").AddProp("sceneName", "Menu").NotFilter().Dispatch();
@@ -42,6 +44,7 @@ public class FluxTests : World
 	[Fact]
 	public void ActionsWaitForTheRunningOneAndHighPriorityGoesFirst()
 	{
+		if (Isolated()) return;
 		recorder.waitSeconds = 0.5f;
 		new UFAction("A").Dispatch();
 		Engine.Frame();

@@ -2,13 +2,19 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Statics live for the whole process, so every test gets a fresh world and a fresh PlayerPrefs file.
+/// Each test is a fresh start of the program: its body runs in a new load context, so the game's
+/// statics (singletons, FluxMenu.run) start over, with a fresh world and a fresh PlayerPrefs file.
+/// A test begins with `if (Isolated()) return;`.
 /// </summary>
 public abstract class World
 {
@@ -16,7 +22,69 @@ public abstract class World
 	{
 		Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid() + ".txt"));
 		Engine.Reset();
-		GameLevel.Instance.gameLevelType = GameLevelType.High;
+	}
+
+	protected bool Isolated([CallerMemberName] string test = null)
+	{
+		if (AssemblyLoadContext.GetLoadContext(GetType().Assembly) != AssemblyLoadContext.Default)
+		{
+			return false;
+		}
+		var context = new Fresh();
+		var type = context.LoadFromAssemblyPath(GetType().Assembly.Location).GetType(GetType().FullName);
+		try
+		{
+			type.GetMethod(test).Invoke(Activator.CreateInstance(type), null);
+		}
+		catch (TargetInvocationException e)
+		{
+			ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+		}
+		finally
+		{
+			context.Unload();
+		}
+		return true;
+	}
+
+	class Fresh : AssemblyLoadContext
+	{
+		public Fresh() : base(true) { }
+
+		protected override Assembly Load(AssemblyName name)
+		{
+			var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+			return name.Name.StartsWith("xunit") || !File.Exists(path) ? null : LoadFromAssemblyPath(path);
+		}
+	}
+
+	/// <summary>Starts the program the way the host does: the scene table, then the Menu scene.</summary>
+	protected static void StartMenu()
+	{
+		Scenes.Fill();
+		Application.LoadLevelAsync("Menu");
+		Engine.Run(1);
+	}
+
+	protected static GameObject Find(string path)
+	{
+		return GameObject.Find(path);
+	}
+
+	protected static string Label(string path)
+	{
+		return Find(path).UILabel().text;
+	}
+
+	protected static void Click(string path)
+	{
+		Engine.Click(Find(path));
+		Engine.Run(0.5f);
+	}
+
+	protected static bool Showing(string screen)
+	{
+		return Find("UIRoot/" + screen).activeSelf;
 	}
 }
 
