@@ -53,8 +53,8 @@ public abstract class World
 
 		protected override Assembly Load(AssemblyName name)
 		{
-			var path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
-			return name.Name.StartsWith("xunit") || !File.Exists(path) ? null : LoadFromAssemblyPath(path);
+			var game = name.Name == "Game" || name.Name == "UnityEngine" || name.Name == "Host";
+			return game ? LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll")) : null;
 		}
 	}
 

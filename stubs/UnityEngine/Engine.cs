@@ -70,11 +70,17 @@ namespace UnityEngine
 			for (var t = 0f; t < seconds - 1e-4f; t += Step) Frame();
 		}
 
-		public static void Click(GameObject go) { go.SendMessage("OnClick"); }
-		public static void Press(GameObject go, bool pressed) { go.SendMessage("OnPress", pressed); }
+		/// <summary>As a touch does, input reaches only an active object whose collider is not switched off.</summary>
+		static bool Touchable(GameObject go)
+		{
+			return go.activeInHierarchy && go.components.OfType<Collider>().All(c => c.enabled);
+		}
+		public static void Click(GameObject go) { if (Touchable(go)) go.SendMessage("OnClick"); }
+		public static void Press(GameObject go, bool pressed) { if (Touchable(go) || !pressed) go.SendMessage("OnPress", pressed); }
 		/// <summary>Drags go onto target: the drag starts, target receives the drop, the drag ends.</summary>
 		public static void Drag(GameObject go, GameObject target)
 		{
+			if (!Touchable(go)) return;
 			go.SendMessage("OnDragStart");
 			go.transform.position = target.transform.position;
 			Frame();
