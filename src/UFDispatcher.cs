@@ -49,9 +49,11 @@ public static class UFDispatcher
 
 	internal static IEnumerator RunStores(UFAction action)
 	{
-		foreach (var store in stores.ToList())
+		// Every store starts at once, in registration order, and the action ends when all have
+		// ended; a store that waits a frame does not hold up the others.
+		foreach (var running in stores.ToList().Select(store => RunCoroutine(store.Execute(action))).ToList())
 		{
-			yield return RunCoroutine(store.Execute(action));
+			yield return running;
 		}
 	}
 

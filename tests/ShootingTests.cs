@@ -39,9 +39,11 @@ public class ShootingTests : World
 		car.transform.position = enemy.transform.position;
 		car.BaseData.dmg = 100000;
 		car.BaseData.dmg_range = 1;
+		var victims = AIContext.Instance.GetClosedEnemiesByDistnace(car.gameObject, 1);
 		new Skill("skill_bang", SkillCastorType.Item).Emit(car);
 		Engine.Run(0.2f);
-		Assert.Equal(1, GameContextModel.Instance.og_enemy_killed);
-		Assert.DoesNotContain(enemy, AIContext.Instance.Monsters);
+		Assert.Contains(enemy, victims);
+		Assert.Equal(victims.Count, GameContextModel.Instance.og_enemy_killed);
+		Assert.Empty(victims.Intersect(AIContext.Instance.Monsters));
 	}
 }

@@ -75,7 +75,14 @@ namespace UnityEngine
 		{
 			return go.activeInHierarchy && go.components.OfType<Collider>().All(c => c.enabled);
 		}
-		public static void Click(GameObject go) { if (Touchable(go)) go.SendMessage("OnClick"); }
+		/// <summary>A tap: press, release, then click, as a touch gives them.</summary>
+		public static void Click(GameObject go)
+		{
+			if (!Touchable(go)) return;
+			go.SendMessage("OnPress", true);
+			go.SendMessage("OnPress", false);
+			go.SendMessage("OnClick");
+		}
 		public static void Press(GameObject go, bool pressed) { if (Touchable(go) || !pressed) go.SendMessage("OnPress", pressed); }
 		/// <summary>Drags go onto target: the drag starts, target receives the drop, the drag ends.</summary>
 		public static void Drag(GameObject go, GameObject target)
