@@ -30,7 +30,7 @@ public static class Program
 				case "quit": Application.Quit(); continue;
 				default: Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH TARGETPATH, key escape, wait SECONDS, show, quit"); continue;
 			}
-			Engine.Run(0.5f);
+			Engine.Run(1);
 			Show();
 		}
 		PlayerPrefs.Save();

@@ -253,8 +253,8 @@ public class UIRouter : UFMiddleware
 	/// from the action being handled.
 	/// </summary>
 	public override IEnumerator Execute(UFAction action){
-		BindingUtils.Bind(action.Props, this);	
 		isNotTimeScaleZore = false;
+		BindingUtils.Bind(action.Props, this);	
 		switch(action.Type){
 			      case "Action_HistroyBack":{
                                 if(uiStack.Count() == 0){
@@ -447,7 +447,7 @@ public class UIRouter : UFMiddleware
                                         
                                         yield return UFDispatcher.RunCoroutine(
                                                 Next(
-                                                    new UFAction("Action_HandleViewInside_"+ showAfterLoading).AddProp("isInGame", isIntoGame)));
+                                                    new UFAction("Action_HandleViewInside_"+ showAfterLoading).AddProp("isInGame", isInGame)));
                                         yield return EmitChange();
                                     }
 

@@ -69,6 +69,12 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 
 	private bool controlRunning;
 
+	/// <summary>
+	/// Set when a shot is sent and cleared by the store's next change, so held fire never queues
+	/// more shots than the store takes.
+	/// </summary>
+	private bool shotPending;
+
 	[Binding]
 	private int support1Count;
 
@@ -176,6 +182,7 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 		moving = false;
 		firing = false;
 		controlRunning = false;
+		shotPending = false;
 
 		UIEventListener.Get(changegun).onClick = (go) => {
 			new UFAction("Action_ChangeGun").Dispatch();
@@ -228,7 +235,8 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 	/// <summary>
 	/// Runs while a stick is held. The move stick walks the hero to what lies ahead: the open door
 	/// of the current part, else the nearest enemy. The fire stick turns the hero to the nearest
-	/// enemy and shoots at the current gun's frequency (shots a second), except while reloading.
+	/// enemy and shoots at the current gun's frequency (shots a second), except while reloading
+	/// or while its last shot is still waiting for the store.
 	/// </summary>
 	private IEnumerator control()
 	{
@@ -268,9 +276,10 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 					position.y = hero.transform.position.y;
 					hero.transform.LookAt(position);
 				}
-				if (!isColdTime && Time.time - lastFire >= 1f / InfoModelHelper.GetWeaponCurrentLevelFrequency(currentWeapon()))
+				if (!isColdTime && !shotPending && Time.time - lastFire >= 1f / InfoModelHelper.GetWeaponCurrentLevelFrequency(currentWeapon()))
 				{
 					lastFire = Time.time;
+					shotPending = true;
 					new UFAction("Action_Shooting").Dispatch();
 				}
 			}
@@ -296,6 +305,7 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 	public IEnumerator OnUpdate(Dictionary<string, object> state)
 	{
 		BindingUtils.Bind(state, this);
+		shotPending = false;
 
 		txtbullets.UILabel().text = bulletStr;
 		bulletprogress.UISprite().fillAmount = bulletProgress;

@@ -56,9 +56,17 @@ public class TickManager : MonoBehaviour
 
 	private void tick()
 	{
-		new UFAction("Action_HandleLimitedTime").Dispatch();
-		new UFAction("Action_HandleShopCrateTime").Dispatch();
-		new UFAction("Action_HandleShopWeaponTime").Dispatch();
+		// Each clock is sent only to the screen that shows it, since every action passes all stores.
+		string show = UIRouter.Instance.currentShow;
+		if (show == "UI_main01" || show == "UI_limitedtimeoffer01")
+		{
+			new UFAction("Action_HandleLimitedTime").Dispatch();
+		}
+		if (show == "UI_shop01")
+		{
+			new UFAction("Action_HandleShopCrateTime").Dispatch();
+			new UFAction("Action_HandleShopWeaponTime").Dispatch();
+		}
 
 		// The shop's weapons of the day are rolled again when the day changes.
 		if (ShopWeaponClock.GetNow() >= weaponChangeTime)
@@ -70,7 +78,7 @@ public class TickManager : MonoBehaviour
 
 		// A crate whose unlock time ends away from the shop is opened here; in the shop its row
 		// opens it when it draws the empty timer.
-		if (UIRouter.Instance.currentShow != "UI_shop01"
+		if (show != "UI_shop01"
 			&& !string.IsNullOrEmpty(GameContextModel.Instance.crate_finish_time)
 			&& DateTime.Parse(GameContextModel.Instance.crate_finish_time) <= ShopCrateItem.GetNow())
 		{
