@@ -17,6 +17,9 @@ public static class Scenes
 		Tag("UIRoot/UI_weapon01/showman/gunbox02", "OtherGunBox1", 2);
 		Tag("UIRoot/UI_weapon01/showman/supportbox01", "SupportBox1", 4);
 		Tag("UIRoot/UI_weapon01/showman/supportbox02", "SupportBox2", 6);
+		// The 3-D menu's props open their screens, as wired in the editor.
+		Prop("CombinedMenu/Touch_Gun", "UI_weapon01");
+		Prop("CombinedMenu/Touch_Skill", "UI_skill01");
 		var scene = new GameObject(Application.loadedLevelName);
 		scene.AddComponent<UIRouterFilterTiming>();
 		scene.AddComponent<TickManager>();
@@ -40,6 +43,11 @@ public static class Scenes
 		ai.MonsterPrefab = (GameObject)Resources.Load("Prefab/Monster");
 		ai.MonsterHpPrefab = (GameObject)Resources.Load("UIPart/MonsterHp");
 		ai.MonsterHUDPrefab = (GameObject)Resources.Load("UIPart/MonsterHUD");
+	}
+
+	static void Prop(string path, string screen)
+	{
+		UIEventListener.Get(GameObject.Find(path)).onClick = go => Menu3DManager.Go(screen);
 	}
 
 	static void Tag(string path, string tag, float x)

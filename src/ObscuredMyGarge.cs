@@ -312,6 +312,7 @@ public class SupportItem
         }
         else
         {
+            GetRoot().Show();
             if (!root.GetComponent<UIProperty>())
             {
                 root.AddComponent<UIProperty>();

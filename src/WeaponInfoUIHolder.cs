@@ -124,7 +124,7 @@ public class WeaponInfoUIHolder : UFUIHolder<WeaponInfoUIHolder>
         txt_range.UILabel().text=InfoModelHelper.GetWeaponCurrentLevelDistance(weapon).ToString();
         txt_freq.UILabel().text=InfoModelHelper.GetWeaponCurrentLevelFrequency(weapon).ToString();
         txt_reload.UILabel().text=InfoModelHelper.GetWeaponCurrentLevelColdTime(weapon).ToString()+" sec";
-        txt_cart.UILabel().text=InfoModelHelper.GetWeaponCurrentLevelCri(weapon).ToString();
+        txt_cart.UILabel().text=InfoModelHelper.GetWeaponCurrentLevelCart(weapon).ToString();
         
         yield return 0;
     }
