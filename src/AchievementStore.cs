@@ -51,6 +51,15 @@ public class AchievementStore : UFStore<AchievementStore>
                 this.completes = GameContextModel.Instance.list_ach_completes.Split(',').ToList();
                 completes.Add(ach.id);
                 GameContextModel.Instance.list_ach_completes = string.Join(",", completes.ToArray());
+                // A currency reward is credited here, as LevelUpStore does.
+                if (ach.reward_id == "golds_01")
+                {
+                    GameContextModel.Instance.AddGolds(ach.reward_count);
+                }
+                else if (ach.reward_id == "bucks_01")
+                {
+                    GameContextModel.Instance.AddBucksWithoutSkillEffect(ach.reward_count);
+                }
                 update();
                 FlurryLogger.Instance.Achievement_Complete(GameContextModel.Instance.GetSetupDayCount(), ach.id);
                 yield return EmitChange();

@@ -144,6 +144,16 @@ public class DailyBonusStore : UFStore<DailyBonusStore>
                 int index = dailyRewardInfos.IndexOf(daily);
                 this.dailyState[index] = 2;
                 GameContextModel.Instance.daily_days = this.dailyState.JoinList(",");
+                // A currency reward is credited here, as LevelUpStore does; a crate is given by the
+                // box screen.
+                if (daily.reward_id == "golds_01")
+                {
+                    GameContextModel.Instance.AddGolds(daily.reward_count);
+                }
+                else if (daily.reward_id == "bucks_01")
+                {
+                    GameContextModel.Instance.AddBucksWithoutSkillEffect(daily.reward_count);
+                }
                 yield return EmitChange();
 
                 break;
