@@ -193,10 +193,10 @@ public class BoxStore : UFStore<BoxStore>
 				{
 					if(guns.Contains(bs.Item2.ID))
 					{
-						// An existing gun only adds to its count at the index given by
-						// GetWeaponIndex. Its level is left unchanged.
-						var count = int.Parse(gunCounts[InfoModelHelper.GetWeaponIndex(bs.Item2)]);
-						gunCounts[InfoModelHelper.GetWeaponIndex(bs.Item2)] = (count + bs.Item3).ToString();
+						// An existing gun only adds to its count at its index in guns, which
+						// already holds a gun added earlier in this loop. Its level is left unchanged.
+						var count = int.Parse(gunCounts[guns.IndexOf(bs.Item2.ID)]);
+						gunCounts[guns.IndexOf(bs.Item2.ID)] = (count + bs.Item3).ToString();
 					}
 					else
 					{

@@ -193,6 +193,7 @@ public class ShopCrateItem {
 		}
 		this.statebutton.GetCachedComponent<UIProperty>().obj = itemInfo;
 
+		this.txtstate.Show();
 		if(state.Item2 == ShopCrateState.Initial){
 			this.txtlockstate.Show();
 			this.statebutton.Hide();
@@ -283,6 +284,7 @@ public class ShopCrateItem {
 			this.txtlockstate.UILabel().text = "UNLOCKED";
 			this.txtstate.Hide();
 			this.timebox.Hide();
+			this.statebutton.Show();
 			this.statebutton.collider.enabled = true;
 			this.txtbuttonstate.UILabel().text = "OPEN";
 			this.txtbuttonstate.UILabel().color = HSBColor.FromColor(this.txtbuttonstate.UILabel().color).B(1).ToColor();
