@@ -39,6 +39,8 @@ public static class Scenes
 		scene.AddComponent<SkyColorManager>();
 		scene.AddComponent<MapGenerater>();
 		var ai = scene.AddComponent<AIContext>();
+		// Main is the high-quality scene, Main_Low the low one.
+		ai.runLevel = Application.loadedLevelName == "Main_Low" ? RunLevel.Low : RunLevel.High;
 		ai.Hero = hero;
 		ai.MonsterPrefab = (GameObject)Resources.Load("Prefab/Monster");
 		ai.MonsterHpPrefab = (GameObject)Resources.Load("UIPart/MonsterHp");

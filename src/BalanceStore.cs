@@ -258,6 +258,11 @@ public class BalanceStore : UFStore<BalanceStore>
 				// becomes 150; exp stays full.
 				if (GameContextModel.Instance.list_mission_completed.Contains (currentMission.ID)) {
 					bucks = (int)(AIContext.Instance.CurrentBucks * 0.5f);
+				} else {
+					// The first clear puts the mission on the list, after the check above.
+					var completed = StringHelper.GetSplitList (GameContextModel.Instance.list_mission_completed, ",");
+					completed.Add (currentMission.ID);
+					GameContextModel.Instance.list_mission_completed = completed.JoinList (",");
 				}
 
 				FlurryLogger.Instance.Bucks_Out(FlurryType.Mission_Completed.ToString(), bucks);

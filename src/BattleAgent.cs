@@ -26,7 +26,9 @@ public class BattleAgent : MonoBehaviour
 {
 	public BaseData BaseData = new BaseData();
 
-	private float seenHp;
+	// Not a number at first, so the first frame reports whatever Hp the agent was given, a blow
+	// before it included.
+	private float seenHp = float.NaN;
 
 	void Start()
 	{

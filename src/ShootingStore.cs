@@ -159,7 +159,6 @@ public class ShootingStore : UFStore<ShootingStore>
             t -= Time.deltaTime * (1+GameContextModel.Instance.skill_quick_reload);
             coldTimeleft = t;
             yield return EmitChange();
-            yield return null;
         }
         isColdTime = false;
         coldTimeleft = t;
@@ -271,9 +270,7 @@ public class ShootingStore : UFStore<ShootingStore>
 
             t -= Time.deltaTime;
             testGunProgress = t / testGunWM.duration;
-            // This waits one frame and then one change per step, while the support timers wait
-            // only on EmitChange.
-            yield return null;
+            // Each step waits on its change, one frame, as the support timers do.
             yield return EmitChange();
         }
         forceTestGunCloseCountdown = false;
@@ -401,6 +398,7 @@ public class ShootingStore : UFStore<ShootingStore>
 
         GameContextModel.Instance.og_ray_used = false;
         GameContextModel.Instance.og_lighter_used = false;
+        GameContextModel.Instance.og_gatling_used = false;
 
         GameContextModel.Instance.og_mine_used = 0;
         GameContextModel.Instance.og_sentry_used = 0;
@@ -433,7 +431,8 @@ public class ShootingStore : UFStore<ShootingStore>
 
         GameContextModel.Instance.hero_test_gun_ID = string.Empty;
 
-        if(string.IsNullOrEmpty(GameContextModel.Instance.current_gun))
+        // A trial gun still saved from a run left during the trial is not equipped either.
+        if(string.IsNullOrEmpty(GameContextModel.Instance.current_gun) || !gpToWm.ContainsKey(GameContextModel.Instance.current_gun))
         {
             GameContextModel.Instance.current_gun = GameContextModel.Instance.hero_gun1_ID;
             gunPose = (GunPose)(int)Enum.Parse(typeof(GunPose), gpToWm[GameContextModel.Instance.current_gun].gun_pose);
@@ -623,6 +622,12 @@ public class ShootingStore : UFStore<ShootingStore>
                 {
                     if (AIContext.Instance && AIContext.Instance.FinishGame)
                         break;
+                    // The trial gun has no magazine: reloading it only ends the trial.
+                    if (!gpToWm.ContainsKey(gunID))
+                    {
+                        forceTestGunCloseCountdown = true;
+                        break;
+                    }
                     // A full magazine or a reload already running ignores the request. The flags
                     // are checked again below, but by then they can no longer be true.
                     if (currentGunBullets[gunID] == currentCart)
@@ -770,9 +775,13 @@ public class ShootingStore : UFStore<ShootingStore>
                 AndroidJavaManager.CloseFeatureView();
 
                 gunID = GameContextModel.Instance.current_gun;
-                currentCart = InfoModelHelper.GetWeaponCurrentLevelCart(gpToWm[gunID]);
-                bulletProgress = currentGunBullets[gunID] * 1f / InfoModelHelper.GetWeaponCurrentLevelCart(gpToWm[gunID]);
-                bulletStr = currentGunBullets[gunID] + "/" + currentCart;
+                // The trial gun keeps its "INF/INF".
+                if (gpToWm.ContainsKey(gunID))
+                {
+                    currentCart = InfoModelHelper.GetWeaponCurrentLevelCart(gpToWm[gunID]);
+                    bulletProgress = currentGunBullets[gunID] * 1f / InfoModelHelper.GetWeaponCurrentLevelCart(gpToWm[gunID]);
+                    bulletStr = currentGunBullets[gunID] + "/" + currentCart;
+                }
 
                 yield return EmitChange();
                 break;

@@ -184,11 +184,13 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 		controlRunning = false;
 		shotPending = false;
 
-		UIEventListener.Get(changegun).onClick = (go) => {
+		// The gun button inside the ammo box changes the gun (the tutorial points at it for that);
+		// the ammo box around it reloads.
+		UIEventListener.Get(changebullets).onClick = (go) => {
 			new UFAction("Action_ChangeGun").Dispatch();
 		};
 
-		UIEventListener.Get(changebullets).onClick = (go) => {
+		UIEventListener.Get(changegun).onClick = (go) => {
 			new UFAction("Action_ReloadBullets").Dispatch();
 		};
 
@@ -211,12 +213,13 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 			}
 		};
 
-		UIEventListener.Get(move01).onPress = (go, state) => {
+		// Added to, not replaced: the tutorial adds its own handlers to the sticks.
+		UIEventListener.Get(move01).onPress += (go, state) => {
 			moving = state;
 			startControl();
 		};
 
-		UIEventListener.Get(move02).onPress = (go, state) => {
+		UIEventListener.Get(move02).onPress += (go, state) => {
 			firing = state;
 			startControl();
 		};
@@ -233,10 +236,11 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 	}
 
 	/// <summary>
-	/// Runs while a stick is held. The move stick walks the hero to what lies ahead: the open door
-	/// of the current part, else the nearest enemy. The fire stick turns the hero to the nearest
-	/// enemy and shoots at the current gun's frequency (shots a second), except while reloading
-	/// or while its last shot is still waiting for the store.
+	/// Runs while a stick is held. The move stick walks the hero to what lies ahead: the nearest
+	/// enemy, else the nearest thing to open or pick up, else the open door of the current part. The
+	/// fire stick turns the hero to the nearest enemy and shoots at the current gun's frequency
+	/// (shots a second), except while reloading or while its last shot is still waiting for the
+	/// store.
 	/// </summary>
 	private IEnumerator control()
 	{
@@ -250,14 +254,10 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 			if (moving)
 			{
 				int part = AIContext.Instance.currentPartIndex - 1;
-				GameObject target = null;
-				if (AIContext.Instance.MapDoors.Count > part && AIContext.Instance.MapDoors[part].IsOpen && !AIContext.Instance.MapDoors[part].Used)
+				GameObject target = enemy ? enemy : nearestPickUp(hero);
+				if (!target && AIContext.Instance.MapDoors.Count > part && AIContext.Instance.MapDoors[part].IsOpen && !AIContext.Instance.MapDoors[part].Used)
 				{
 					target = AIContext.Instance.MapDoors[part].gameObject;
-				}
-				else if (enemy)
-				{
-					target = enemy;
 				}
 				if (target)
 				{
@@ -287,6 +287,19 @@ public class ShootingUIHolder : UFUIHolder<ShootingUIHolder>
 			yield return null;
 		}
 		controlRunning = false;
+	}
+
+	/// <summary>
+	/// The nearest thing the hero opens or picks up by walking to it: a trash container not yet
+	/// opened or a trial gun box; null when there is none.
+	/// </summary>
+	private GameObject nearestPickUp(GameObject hero)
+	{
+		return Object.FindObjectsOfType(typeof(TrashManager)).Cast<Behaviour>().Where(e => e.enabled)
+			.Concat(Object.FindObjectsOfType(typeof(TestBoxManager)).Cast<Behaviour>())
+			.Select(e => e.gameObject)
+			.OrderBy(e => (e.transform.position - hero.transform.position).magnitude)
+			.FirstOrDefault();
 	}
 
 	/// <summary>
