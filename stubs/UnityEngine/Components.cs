@@ -7,8 +7,6 @@ namespace UnityEngine
 {
 	public partial class Camera : Behaviour
 	{
-		public float fieldOfView = 60;
-
 		/// <summary>The object tagged MainCamera, or a blank one made on the spot.</summary>
 		public static Camera main
 		{
@@ -68,42 +66,11 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1;
-		public bool mute;
 		public bool isPlaying { get; private set; }
 		public List<AudioClip> played = new List<AudioClip>();
 
 		public void Play() { isPlaying = true; played.Add(clip); }
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip c) { played.Add(c); }
-	}
-
-	/// <summary>Walks straight to its destination at its speed, one frame at a time.</summary>
-	public partial class NavMeshAgent : Behaviour
-	{
-		public float speed = 3.5f;
-		public float stoppingDistance;
-		public bool hasPath { get; private set; }
-		Vector3 target;
-
-		public Vector3 destination { get { return target; } set { SetDestination(value); } }
-		public bool SetDestination(Vector3 d) { target = d; hasPath = true; return true; }
-		public void Stop() { hasPath = false; }
-		public void Resume() { hasPath = true; }
-		public float remainingDistance { get { return hasPath ? (target - transform.position).magnitude : 0; } }
-
-		void Update()
-		{
-			if (!hasPath) return;
-			var d = target - transform.position;
-			var step = speed * Time.deltaTime;
-			if (d.magnitude <= Mathf.Max(step, stoppingDistance))
-			{
-				if (d.magnitude <= step) transform.position = target;
-				hasPath = false;
-				return;
-			}
-			transform.position = transform.position + d / d.magnitude * step;
-		}
 	}
 }
