@@ -17,6 +17,11 @@ public static class Scenes
 		Tag("UIRoot/UI_weapon01/showman/gunbox02", "OtherGunBox1", 2);
 		Tag("UIRoot/UI_weapon01/showman/supportbox01", "SupportBox1", 4);
 		Tag("UIRoot/UI_weapon01/showman/supportbox02", "SupportBox2", 6);
+		// Screen parts that the holders find by name and the tutorial by their full paths.
+		foreach (var part in new[] { "UI_shop01/panel01/content/crates/crate1", "UI_shop01/panel01/content/crates/crate2", "UI_shop01/panel01/content/crates/crate3", "UI_weapon01/gunlist/weaponListView", "UI_weapon01/gunlist/supportListView" })
+		{
+			GameObject.Find("UIRoot/" + part);
+		}
 		// The 3-D menu's props open their screens, as wired in the editor.
 		Prop("CombinedMenu/Touch_Gun", "UI_weapon01");
 		Prop("CombinedMenu/Touch_Skill", "UI_skill01");

@@ -936,6 +936,17 @@ public class TutManager : UFMiddleware {
                     break;
                 }
         }
+
+        // Each step saves its own flag. Once all of them are saved the tutorial is over, and the
+        // next start builds the chain without this middleware.
+        GameContextModel m = GameContextModel.Instance;
+        if (m.tut_main_is_finish && m.tut_start_shop_is_finish && m.tut_shop_is_finish && m.tut_weapon_replace_is_finish
+            && m.tut_support_replace_is_finish && m.tut_tap_to_support_is_finish && m.tut_start_mission_is_finish
+            && m.tut_choose_mission_is_finish && m.tut_check_mission_is_finish && m.tut_skill_is_finish
+            && m.tut_collect_is_finish && m.tut_fail_is_finish)
+        {
+            m.tut_all_is_finish = true;
+        }
     }
 
     #region Get And Show and Hide

@@ -6,6 +6,7 @@ using Xunit;
 public class ShopTests : World
 {
 	const string Shop = "UIRoot/UI_shop01/";
+	const string Crates = Shop + "panel01/content/crates/";
 
 	/// <summary>A player past the tutorials, on the main menu.</summary>
 	static void Start(int golds, int bucks, string storage = "0,0,0")
@@ -45,14 +46,14 @@ public class ShopTests : World
 		Assert.True(Showing("UI_shop01"));
 		var game = GameContextModel.Instance;
 		Assert.Equal(new[] { 1, 2, 3 }, new[] { game.shop_daily_weapon1, game.shop_daily_weapon2, game.shop_daily_weapon3 }.Select(e => Item(e).rank));
-		Assert.Equal("LOCKED", Label(Shop + "crate1/txtlockstate"));
-		Assert.Equal("2 Hours", Label(Shop + "crate1/txtstate"));
-		Assert.True(Find(Shop + "crate1/moneybutton").activeSelf);
+		Assert.Equal("LOCKED", Label(Crates + "crate1/txtlockstate"));
+		Assert.Equal("2 Hours", Label(Crates + "crate1/txtstate"));
+		Assert.True(Find(Crates + "crate1/moneybutton").activeSelf);
 		Assert.True(Find(Shop + "weaponbtn/weaponredpoint").activeSelf);
 
 		Click(Shop + "weaponbtn");
 		Engine.Run(1);
-		Assert.False(Find(Shop + "crates").activeSelf);
+		Assert.False(Find(Shop + "panel01/content/crates").activeSelf);
 		Assert.True(Find(Shop + "weapons").activeSelf);
 		Assert.False(Find(Shop + "weaponbtn/weaponredpoint").activeSelf);
 		Assert.Matches(@"^NEW WEAPONS WILL APPEAR IN \[FF0000\]\d\d:\d\d:\d\d\[-\]$", Label(Shop + "txtweaponslabel"));
@@ -89,7 +90,7 @@ public class ShopTests : World
 		if (Isolated()) return;
 		Start(70, 0);
 		Click("UIRoot/UI_main01/shopbtn");
-		Click(Shop + "crate2/moneybutton");
+		Click(Crates + "crate2/moneybutton");
 		Assert.Equal(10, GameContextModel.Instance.golds);
 		Assert.True(Showing("UI_box01"));
 		Assert.Equal("0,0,0", GameContextModel.Instance.crates_storage_count);
@@ -101,16 +102,16 @@ public class ShopTests : World
 		if (Isolated()) return;
 		Start(25, 0, "2,0,0");
 		Click("UIRoot/UI_main01/shopbtn");
-		Assert.Equal("x2", Label(Shop + "crate1/txtcratecount"));
-		Click(Shop + "crate1/statebutton");
+		Assert.Equal("x2", Label(Crates + "crate1/txtcratecount"));
+		Click(Crates + "crate1/statebutton");
 		var finish = DateTime.Parse(GameContextModel.Instance.crate_finish_time);
 		Assert.InRange((finish - DateTime.Now).TotalSeconds, 7190, 7200);
 		Assert.Equal("1,0,0", GameContextModel.Instance.crates_storage_count);
 		Assert.True(GameContextModel.Instance.crate_is_unlocking);
-		Assert.Equal("OPEN-NOW", Label(Shop + "crate1/txtstate"));
-		Assert.StartsWith("01:59:5", Label(Shop + "crate1/txttime"));
+		Assert.Equal("OPEN-NOW", Label(Crates + "crate1/txtstate"));
+		Assert.StartsWith("01:59:5", Label(Crates + "crate1/txttime"));
 
-		Click(Shop + "crate1/moneybutton");
+		Click(Crates + "crate1/moneybutton");
 		// The skip costs the finish price (20); the box may give back up to 3.
 		Assert.InRange(GameContextModel.Instance.golds, 5, 8);
 		Assert.True(Showing("UI_box01"));
@@ -126,13 +127,16 @@ public class ShopTests : World
 		var game = GameContextModel.Instance;
 		game.crates_is_unlocking = "true,false,false";
 		game.crate_is_unlocking = true;
-		game.crate_finish_time = DateTime.Now.AddSeconds(0.9).ToString();
+		game.crate_finish_time = DateTime.Now.AddSeconds(1).ToString("o");
 		Click("UIRoot/UI_main01/shopbtn");
+		Assert.Equal("OPEN-NOW", Label(Crates + "crate1/txtstate"));
+		// The crate clock is the device's own.
+		System.Threading.Thread.Sleep(1000);
 		Engine.Run(1);
-		Assert.Equal("UNLOCKED", Label(Shop + "crate1/txtlockstate"));
+		Assert.Equal("UNLOCKED", Label(Crates + "crate1/txtlockstate"));
 		Assert.Equal("True,False,False", game.crates_is_open);
 		// A paid skip at price 0 charges nothing.
-		Click(Shop + "crate1/statebutton");
+		Click(Crates + "crate1/statebutton");
 		Assert.True(Showing("UI_box01"));
 		Assert.InRange(game.golds, 0, 3);
 		Assert.Equal("False,False,False", game.crates_is_open);
@@ -144,7 +148,7 @@ public class ShopTests : World
 		if (Isolated()) return;
 		Start(120, 0);
 		Click("UIRoot/UI_main01/shopbtn");
-		Click(Shop + "crate3/moneybutton");
+		Click(Crates + "crate3/moneybutton");
 		Engine.Run(8);
 		var game = GameContextModel.Instance;
 		Assert.Equal(1, game.st_box_opened);
@@ -197,7 +201,7 @@ public class ShopTests : World
 		if (Isolated()) return;
 		Start(0, 0);
 		Click("UIRoot/UI_main01/shopbtn");
-		Click(Shop + "crate2/infoicon");
+		Click(Crates + "crate2/infoicon");
 		Assert.True(Showing("UI_shopinfo01"));
 		var info = GameContextModel.crate2_info.Split(',');
 		Assert.Equal(info[0], Label("UIRoot/UI_shopinfo01/txtbuckscount"));

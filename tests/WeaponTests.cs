@@ -42,19 +42,19 @@ public class WeaponTests : World
 		Player();
 		Open();
 		Assert.True(Showing("UI_weapon01"));
-		Assert.Equal(new[] { "Sniper Rifle", "Pistol", "Shotgun", "Ray Gun" }, Cells("weaponListView"));
+		Assert.Equal(new[] { "Sniper Rifle", "Pistol", "Shotgun", "Ray Gun" }, Cells("gunlist/weaponListView"));
 		Assert.Equal("1/2", Label(W + "txtpage"));
 		Assert.Equal(10 + 35, GameContextModel.Instance.total_power);
 		Click(W + "rightmove");
 		Click(W + "rightmove");
 		Assert.Equal("2/2", Label(W + "txtpage"));
-		Assert.Equal("Assault Rifle", Label(W + "weaponListView/0/txtname"));
+		Assert.Equal("Assault Rifle", Label(W + "gunlist/weaponListView/0/txtname"));
 		Click(W + "supportlisttitlebg");
-		Assert.Equal(new[] { "Medkit", "Sentry Gun", "Fire Trap", "Bear Trap" }, Cells("supportListView"));
+		Assert.Equal(new[] { "Medkit", "Sentry Gun", "Fire Trap", "Bear Trap" }, Cells("gunlist/supportListView"));
 		Click(W + "rightmoveicon");
-		Assert.Equal(new[] { "Mine" }, Cells("supportListView"));
+		Assert.Equal(new[] { "Mine" }, Cells("gunlist/supportListView"));
 		Click(W + "leftmoveicon");
-		Assert.Equal(4, Cells("supportListView").Length);
+		Assert.Equal(4, Cells("gunlist/supportListView").Length);
 		Assert.Equal("Select An Support To Begin", Label(W + "showtip/txttip"));
 	}
 
@@ -64,7 +64,7 @@ public class WeaponTests : World
 		if (Isolated()) return;
 		Player();
 		Open();
-		Click(W + "weaponListView/0");
+		Click(W + "gunlist/weaponListView/0");
 		Assert.Equal("LV.1", Label(W + "txtgunlv"));
 		Assert.Equal("300", Label(W + "txtupgrademoney"));
 		Assert.Equal("5/3", Label(W + "txtupgradeprogresscount"));
@@ -82,15 +82,15 @@ public class WeaponTests : World
 		near.transform.position = new Vector3(2.45f, 0, 0);
 		var far = new GameObject("far");
 		far.transform.position = new Vector3(1.45f, 0, 0);
-		Engine.Drag(Find(W + "weaponListView/3"), far);
+		Engine.Drag(Find(W + "gunlist/weaponListView/3"), far);
 		Engine.Run(0.5f);
 		Assert.Equal("shotgun_01", PlayerPrefs.GetString("hero_gun2_ID"));
-		Engine.Drag(Find(W + "weaponListView/3"), near);
+		Engine.Drag(Find(W + "gunlist/weaponListView/3"), near);
 		Engine.Run(0.5f);
 		Assert.Equal("ray_01", PlayerPrefs.GetString("hero_gun2_ID"));
 		Assert.Equal("Ray Gun", Label(W + "txtgunname02"));
 		Click(W + "supportlisttitlebg");
-		Engine.Drag(Find(W + "supportListView/2"), Find(W + "showman/supportbox02"));
+		Engine.Drag(Find(W + "gunlist/supportListView/2"), Find(W + "showman/supportbox02"));
 		Engine.Run(0.5f);
 		Assert.Equal("support_03", PlayerPrefs.GetString("hero_support2_ID"));
 		Assert.Equal("support_01", GameContextModel.Instance.hero_support1_ID);
@@ -102,14 +102,14 @@ public class WeaponTests : World
 		if (Isolated()) return;
 		Player();
 		Open();
-		Click(W + "weaponListView/0");
+		Click(W + "gunlist/weaponListView/0");
 		Click(W + "upgrade");
 		Assert.Equal("LV.2", Label(W + "txtgunlv"));
 		Assert.Equal(200, GameContextModel.Instance.bucks);
 		Assert.Equal("1,2,1,2,1", PlayerPrefs.GetString("list_own_guns_level"));
 		Assert.Equal("2,1,0,2,0", PlayerPrefs.GetString("list_own_guns_count"));
 		Assert.Equal(1, GameContextModel.Instance.st_weapon_upgrade);
-		Click(W + "weaponListView/3");
+		Click(W + "gunlist/weaponListView/3");
 		Click(W + "upgrade");
 		Assert.True(Showing("UI_shopupgrade"));
 		Engine.Run(0.2f);
@@ -124,7 +124,7 @@ public class WeaponTests : World
 		if (Isolated()) return;
 		Player(50);
 		Open();
-		Click(W + "weaponListView/0");
+		Click(W + "gunlist/weaponListView/0");
 		Click(W + "upgrade");
 		Assert.True(Showing("UI_cash01"));
 		Assert.Equal(50, GameContextModel.Instance.bucks);
@@ -138,7 +138,7 @@ public class WeaponTests : World
 		Player();
 		Open();
 		Click(W + "rightmove");
-		Click(W + "weaponListView/1");
+		Click(W + "gunlist/weaponListView/1");
 		Assert.True(Showing("UI_shop01"));
 	}
 
@@ -149,7 +149,7 @@ public class WeaponTests : World
 		Player();
 		Open();
 		Click(W + "supportlisttitlebg");
-		Click(W + "supportListView/0");
+		Click(W + "gunlist/supportListView/0");
 		Assert.Equal("5", Label(W + "showsupport/txtmoney"));
 		Assert.Equal("40", Label(W + "showsupport/txtmoney2"));
 		Click(W + "showsupport/buysupport");
@@ -157,7 +157,7 @@ public class WeaponTests : World
 		Assert.Equal(100 - 5 - 40, GameContextModel.Instance.golds);
 		Assert.Equal("14,3,1,1,3", PlayerPrefs.GetString("list_own_supports_num"));
 		Assert.Equal("x14", Label(W + "txtsupportcount01"));
-		Click(W + "supportListView/3");
+		Click(W + "gunlist/supportListView/3");
 		Click(W + "showsupport/buysupport2");
 		Assert.True(Showing("UI_cash01"));
 		Assert.Equal(500, GameContextModel.Instance.bucks);
