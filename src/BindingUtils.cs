@@ -40,10 +40,6 @@ public static class BindingUtils
 			object value;
 			if (state.TryGetValue(f.Name, out value))
 			{
-				if (value != null && !f.FieldType.IsInstanceOfType(value) && value is IConvertible)
-				{
-					value = Convert.ChangeType(value, f.FieldType);
-				}
 				f.SetValue(target, value);
 			}
 		}

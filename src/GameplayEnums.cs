@@ -47,7 +47,6 @@ public enum MissionType
 	Offense,
 	Collect,
 	Defense,
-	Boss,
 }
 
 /// <summary>

@@ -1,19 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// The hero's animation; ShootingStore puts the hero in the reload pose while a reload runs.
+/// The hero's animation; ShootingStore puts the hero in the reload pose while a reload runs. It is
+/// only seen: no game state depends on it.
 /// </summary>
 public class HeroAnimation : MonoBehaviour
 {
-	public bool IsReloading;
-
 	public void StartReload()
 	{
-		IsReloading = true;
 	}
 
 	public void StopReload()
 	{
-		IsReloading = false;
 	}
 }

@@ -12,7 +12,7 @@ public static class InfoModelHelper
     /// <summary>
     /// Position of the item in list_own_guns, or -1 when it is not owned.
     /// </summary>
-    public static int GetWeaponIndex(ItemInfoModel item)
+    private static int GetWeaponIndex(ItemInfoModel item)
     {
         return StringHelper.GetSplitList(GameContextModel.Instance.list_own_guns, ",").IndexOf(item.ID);
     }

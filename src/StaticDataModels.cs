@@ -124,7 +124,6 @@ public class CharInfoModel
 
 public class CurrencyModel
 {
-	public string ID;
 	/// <summary>The ItemInfo ID of the currency: "golds_01" or "bucks_01".</summary>
 	public string type;
 	public string name;

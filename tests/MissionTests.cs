@@ -138,20 +138,28 @@ public class MissionTests : World
 	{
 		if (Isolated()) return;
 		var log = new StringWriter();
+		var stdout = Console.Out;
 		Console.SetOut(log);
-		Play(2);
-		AIContext.Instance.Hero.transform.position = UnityEngine.Object.FindObjectOfType<TestBoxManager>().transform.position;
-		Engine.Run(1.5f);
-		Assert.Equal("INF/INF", Label(Hud + "changegun/txtbullets"));
-		// 10 s of trial: about a tenth is gone.
-		Assert.InRange(Find(Hud + "changegun/testgun").UISprite().fillAmount, 0.85f, 0.95f);
-		Click(Hud + "panel01/stop01");
-		Click("UIRoot/UI_pause01/resume_button");
-		Assert.True(Showing("UI_shooting01"));
-		Assert.Equal("INF/INF", Label(Hud + "changegun/txtbullets"));
-		Click(Hud + "changegun");
-		Assert.Equal("handgun_01", GameContextModel.Instance.current_gun);
-		Assert.Equal("12/12", Label(Hud + "changegun/txtbullets"));
+		try
+		{
+			Play(2);
+			AIContext.Instance.Hero.transform.position = UnityEngine.Object.FindObjectOfType<TestBoxManager>().transform.position;
+			Engine.Run(1.5f);
+			Assert.Equal("INF/INF", Label(Hud + "changegun/txtbullets"));
+			// 10 s of trial: about a tenth is gone.
+			Assert.InRange(Find(Hud + "changegun/testgun").UISprite().fillAmount, 0.85f, 0.95f);
+			Click(Hud + "panel01/stop01");
+			Click("UIRoot/UI_pause01/resume_button");
+			Assert.True(Showing("UI_shooting01"));
+			Assert.Equal("INF/INF", Label(Hud + "changegun/txtbullets"));
+			Click(Hud + "changegun");
+			Assert.Equal("handgun_01", GameContextModel.Instance.current_gun);
+			Assert.Equal("12/12", Label(Hud + "changegun/txtbullets"));
+		}
+		finally
+		{
+			Console.SetOut(stdout);
+		}
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 

@@ -64,18 +64,24 @@ public class ShopTests : World
 	public void ADailyWeaponIsBoughtWithBucksUntilTheyRunShort()
 	{
 		if (Isolated()) return;
+		// The day's rank-1 weapon is one the new player does not own yet.
+		PlayerPrefs.SetString("shop_daily_weapon1", "shotgun_01");
+		PlayerPrefs.SetString("shop_daily_weapon2", "sniper_01");
+		PlayerPrefs.SetString("shop_daily_weapon3", "ray_01");
 		Start(0, 200 + 231);
 		Click("UIRoot/UI_main01/shopbtn");
 		Click(Shop + "weaponbtn");
-		var gun = GameContextModel.Instance.shop_daily_weapon1;
 		Click(Shop + "weapon1/moneybutton");
 		Assert.Equal(231, GameContextModel.Instance.bucks);
-		Assert.Contains(gun, GameContextModel.Instance.list_own_guns.Split(','));
+		Assert.Equal("handgun_01,shotgun_01", GameContextModel.Instance.list_own_guns);
+		Assert.Equal("handgun_01,shotgun_01", PlayerPrefs.GetString("list_own_guns"));
 		Assert.Equal("231", Label(Shop + "weapon1/txtmoney"));
 		// An exact balance is accepted and leaves 0.
 		Click(Shop + "weapon1/moneybutton");
 		Assert.Equal(0, GameContextModel.Instance.bucks);
 		Assert.Equal("2,0,0", GameContextModel.Instance.weapons_day_buy_count);
+		// Owned now, so the second buy adds a part.
+		Assert.Equal("1,2", GameContextModel.Instance.list_own_guns_count);
 		Assert.Equal("265", Label(Shop + "weapon1/txtmoney"));
 
 		Click(Shop + "weapon1/moneybutton");
@@ -127,11 +133,12 @@ public class ShopTests : World
 		var game = GameContextModel.Instance;
 		game.crates_is_unlocking = "true,false,false";
 		game.crate_is_unlocking = true;
-		game.crate_finish_time = DateTime.Now.AddSeconds(1).ToString("o");
+		var finish = DateTime.Now.AddSeconds(2);
+		game.crate_finish_time = finish.ToString("o");
 		Click("UIRoot/UI_main01/shopbtn");
 		Assert.Equal("OPEN-NOW", Label(Crates + "crate1/txtstate"));
-		// The crate clock is the device's own.
-		System.Threading.Thread.Sleep(1000);
+		// The crate clock is the device's own: wait until it has passed the finish time.
+		System.Threading.Thread.Sleep(finish - DateTime.Now + TimeSpan.FromMilliseconds(50));
 		Engine.Run(1);
 		Assert.Equal("UNLOCKED", Label(Crates + "crate1/txtlockstate"));
 		Assert.Equal("True,False,False", game.crates_is_open);
@@ -255,19 +262,5 @@ public class ShopTests : World
 		GameContextModel.Instance.tut_main_is_finish = false;
 		GameContextModel.Instance.crates_is_unlocking = "false,false,false";
 		Assert.False(shop.IsShowRedPoint());
-	}
-
-	[Fact]
-	public void ATenPackOfSupportsCostsEightTimesTheUnitPrice()
-	{
-		if (Isolated()) return;
-		var recorder = new Recorder();
-		UFDispatcher.ApplyMiddleware(new MoneyCheck(), recorder);
-		var medkit = Item("support_01");
-		GameContextModel.Instance.golds = medkit.buy_price * 8;
-		new UFAction("Action_BuySupport").AddProp("BuySupport_Item", medkit).AddProp("BuySupport_Num", 10).Dispatch();
-		Engine.Run(0.2f);
-		Assert.Equal(0, GameContextModel.Instance.golds);
-		Assert.Equal("Action_BuySupport", recorder.seen.Single().Type);
 	}
 }

@@ -168,6 +168,10 @@ public class WeaponTests : World
 	{
 		if (Isolated()) return;
 		Player();
+		// The pistol's magazine (12) and crit (5) differ, so each label is told apart.
+		PlayerPrefs.SetString("shop_daily_weapon1", "handgun_01");
+		PlayerPrefs.SetString("shop_daily_weapon2", "sniper_01");
+		PlayerPrefs.SetString("shop_daily_weapon3", "ray_01");
 		Open();
 		Click(W + "shopbtn");
 		Click("UIRoot/UI_shop01/weaponbtn");
