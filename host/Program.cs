@@ -30,7 +30,8 @@ public static class Program
 				case "quit": Application.Quit(); continue;
 				default: Console.WriteLine("commands: click PATH, press PATH, release PATH, drag PATH TARGETPATH, key escape, wait SECONDS, show, quit"); continue;
 			}
-			Engine.Run(1);
+			// A player looks at the screen before the next tap: some screens take a while to draw.
+			Engine.Run(2);
 			Show();
 		}
 		PlayerPrefs.Save();
