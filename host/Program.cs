@@ -1,5 +1,5 @@
-// The start: plays Unity's part and no more. It fills the scene table, loads "Menu", runs frames,
-// and reads a player's commands from standard input, one a line.
+// The start: plays Unity's part and no more. It sets the device's quality, fills the scene table,
+// loads "Menu", runs frames, and reads a player's commands from standard input, one a line.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -7,11 +7,9 @@ using UnityEngine;
 
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
-		Scenes.Fill();
-		Application.LoadLevelAsync("Menu");
-		Engine.Run(1);
+		Start(args);
 		Show();
 		string line;
 		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
@@ -35,6 +33,21 @@ public static class Program
 			Show();
 		}
 		PlayerPrefs.Save();
+	}
+
+	/// <summary>
+	/// Starts as the device does: a low-end device (`low`) plays on Low quality, set before the
+	/// first scene, Menu_Low, loads; any other plays Menu.
+	/// </summary>
+	public static void Start(params string[] args)
+	{
+		if (args.Contains("low"))
+		{
+			GameLevel.Instance.gameLevelType = GameLevelType.Low;
+		}
+		Scenes.Fill();
+		Application.LoadLevelAsync(GameLevel.Instance.gameLevelType == GameLevelType.Low ? "Menu_Low" : "Menu");
+		Engine.Run(1);
 	}
 
 	/// <summary>

@@ -12,25 +12,31 @@ public static class Scenes
 
 	static void MenuScene()
 	{
-		// The weapon screen's drop targets are found by their tags.
-		Tag("UIRoot/UI_weapon01/showman/gunbox01", "HandgunBox", 0);
-		Tag("UIRoot/UI_weapon01/showman/gunbox02", "OtherGunBox1", 2);
-		Tag("UIRoot/UI_weapon01/showman/supportbox01", "SupportBox1", 4);
-		Tag("UIRoot/UI_weapon01/showman/supportbox02", "SupportBox2", 6);
-		// Screen parts that the holders find by name and the tutorial by their full paths.
-		foreach (var part in new[] { "UI_shop01/panel01/content/crates/crate1", "UI_shop01/panel01/content/crates/crate2", "UI_shop01/panel01/content/crates/crate3", "UI_weapon01/gunlist/weaponListView", "UI_weapon01/gunlist/supportListView" })
-		{
-			GameObject.Find("UIRoot/" + part);
-		}
+		// The offer's countdown is drawn on its button.
+		GameObject.Find("UIRoot/UI_main01/limited/txtlimited");
 		// The 3-D menu's props open their screens, as wired in the editor.
-		Prop("CombinedMenu/Touch_Gun", "UI_weapon01");
-		Prop("CombinedMenu/Touch_Skill", "UI_skill01");
+		Prop("CombinedMenu/Touch_Map", "UI_mission01");
+		// Menu_Low leaves out the parts of the screens that only Menu registers.
+		if (Application.loadedLevelName == "Menu")
+		{
+			// The weapon screen's drop targets are found by their tags, where nothing else stands.
+			Tag("UIRoot/UI_weapon01/showman/gunbox01", "HandgunBox", 10);
+			Tag("UIRoot/UI_weapon01/showman/gunbox02", "OtherGunBox1", 12);
+			Tag("UIRoot/UI_weapon01/showman/supportbox01", "SupportBox1", 14);
+			Tag("UIRoot/UI_weapon01/showman/supportbox02", "SupportBox2", 16);
+			// Screen parts that the holders find by name and the tutorial by their full paths.
+			foreach (var part in new[] { "UI_shop01/panel01/content/crates/crate1", "UI_shop01/panel01/content/crates/crate2", "UI_shop01/panel01/content/crates/crate3", "UI_shop01/panel01/content/weapons/weapon1", "UI_shop01/panel01/content/weapons/weapon2", "UI_shop01/panel01/content/weapons/weapon3", "UI_weapon01/gunlist/weaponListView", "UI_weapon01/gunlist/supportListView", "UI_weapon01/gunlist/supportlisttitlebg" })
+			{
+				GameObject.Find("UIRoot/" + part);
+			}
+			Prop("CombinedMenu/Touch_Gun", "UI_weapon01");
+			Prop("CombinedMenu/Touch_Skill", "UI_skill01");
+		}
 		var scene = new GameObject(Application.loadedLevelName);
 		scene.AddComponent<UIRouterFilterTiming>();
 		scene.AddComponent<TickManager>();
 		scene.AddComponent<FluxMenu>();
 	}
-
 	static void MainScene()
 	{
 		var hero = new GameObject("Hero") { tag = "Hero" };

@@ -30,18 +30,6 @@ public class FluxTests : World
 	}
 
 	[Fact]
-	public void LowQualityLoadsTheLowScenes()
-	{
-		if (Isolated()) return;
-		GameLevel.Instance.gameLevelType = GameLevelType.Low;
-		new UFAction("Action_Loading").AddProp("sceneName", "Main").NotFilter().Dispatch();
-		new UFAction("Action_Loading").AddProp("sceneName", "Menu").NotFilter().Dispatch();
-		new UFAction("Action_Loading").AddProp("sceneName", "Over").NotFilter().Dispatch();
-		Engine.Frame();
-		Assert.Equal(new object[] { "Main_Low", "Menu_Low", "Over" }, recorder.seen.Select(e => e.Props["sceneName"]));
-	}
-
-	[Fact]
 	public void ActionsWaitForTheRunningOneAndHighPriorityGoesFirst()
 	{
 		if (Isolated()) return;

@@ -74,7 +74,7 @@ public class MenuTests : World
 	{
 		if (Isolated()) return;
 		StartMenu();
-		Assert.Matches(@"^4\d:\d\d:\d\d$", Label(Main + "txtlimited"));
+		Assert.Matches(@"^4\d:\d\d:\d\d$", Label(Main + "limited/txtlimited"));
 		Assert.True(Find(Main + "limited").activeSelf);
 		Assert.False(Find(Main + "lowpart").activeSelf);
 
@@ -97,13 +97,16 @@ public class MenuTests : World
 	public void LowQualityShowsTheLowPartAndHidesTheHeavyButtons()
 	{
 		if (Isolated()) return;
-		GameLevel.Instance.gameLevelType = GameLevelType.Low;
-		StartMenu();
+		StartMenu("low");
+		Assert.Equal("Menu_Low", Application.loadedLevelName);
+		Assert.Equal(new[] { "UI_main01" }, Find("UIRoot").transform.Cast<Transform>().Where(e => e.gameObject.activeSelf).Select(e => e.name));
 		Assert.True(Find(Main + "lowpart").activeSelf);
 		foreach (var button in new[] { "achievement", "daily", "limited", "setting_button", "shopbtn" })
 		{
 			Assert.False(Find(Main + button).activeSelf, button);
 		}
+		Tap(Main + "missionbtn");
+		Assert.True(Showing("UI_mission01"));
 	}
 
 	[Fact]

@@ -19,11 +19,11 @@ public class MissionTests : World
 	}
 
 	/// <summary>Plays mission n past the tutorial from the menu up to the HUD.</summary>
-	static void Play(int n)
+	static void Play(int n, params string[] device)
 	{
 		GameContextModel.Instance.tut_all_is_finish = true;
 		GameContextModel.Instance.mission_new_mission = "MissionInfo_0" + n;
-		StartMenu();
+		StartMenu(device);
 		Choose(n);
 		Click("UIRootLoading/UI_loading01/loading");
 	}
@@ -93,14 +93,21 @@ public class MissionTests : World
 	}
 
 	[Fact]
-	public void LowQualityPlaysMainLow()
+	public void LowQualityPlaysMainLowAndBackReturnsToMenuLow()
 	{
 		if (Isolated()) return;
-		GameLevel.Instance.gameLevelType = GameLevelType.Low;
-		Play(1);
+		Play(1, "low");
 		Assert.Equal("Main_Low", Application.loadedLevelName);
 		Assert.Equal(RunLevel.Low, AIContext.Instance.runLevel);
 		Assert.True(Showing("UI_shooting01"));
+		Hero().BaseData.Hp = Hero().BaseData.HpLimit = 10000;
+		KillAll();
+		Engine.Run(8);
+		Assert.Equal("MISSION COMPLETE", Label(Result + "txttitle"));
+		Click(Result + "back");
+		Engine.Run(1);
+		Assert.Equal("Menu_Low", Application.loadedLevelName);
+		Assert.True(Showing("UI_mission01"));
 	}
 
 	[Fact]

@@ -6,6 +6,7 @@ using Xunit;
 public class ShopTests : World
 {
 	const string Shop = "UIRoot/UI_shop01/";
+	const string Weapons = Shop + "panel01/content/weapons/";
 	const string Crates = Shop + "panel01/content/crates/";
 
 	/// <summary>A player past the tutorials, on the main menu.</summary>
@@ -54,10 +55,10 @@ public class ShopTests : World
 		Click(Shop + "weaponbtn");
 		Engine.Run(1);
 		Assert.False(Find(Shop + "panel01/content/crates").activeSelf);
-		Assert.True(Find(Shop + "weapons").activeSelf);
+		Assert.True(Find(Shop + "panel01/content/weapons").activeSelf);
 		Assert.False(Find(Shop + "weaponbtn/weaponredpoint").activeSelf);
 		Assert.Matches(@"^NEW WEAPONS WILL APPEAR IN \[FF0000\]\d\d:\d\d:\d\d\[-\]$", Label(Shop + "txtweaponslabel"));
-		Assert.Equal(new[] { "200", "500", "3000" }, new[] { 1, 2, 3 }.Select(i => Label(Shop + "weapon" + i + "/txtmoney")));
+		Assert.Equal(new[] { "200", "500", "3000" }, new[] { 1, 2, 3 }.Select(i => Label(Weapons + "weapon" + i + "/txtmoney")));
 	}
 
 	[Fact]
@@ -71,20 +72,20 @@ public class ShopTests : World
 		Start(0, 200 + 231);
 		Click("UIRoot/UI_main01/shopbtn");
 		Click(Shop + "weaponbtn");
-		Click(Shop + "weapon1/moneybutton");
+		Click(Weapons + "weapon1/moneybutton");
 		Assert.Equal(231, GameContextModel.Instance.bucks);
 		Assert.Equal("handgun_01,shotgun_01", GameContextModel.Instance.list_own_guns);
 		Assert.Equal("handgun_01,shotgun_01", PlayerPrefs.GetString("list_own_guns"));
-		Assert.Equal("231", Label(Shop + "weapon1/txtmoney"));
+		Assert.Equal("231", Label(Weapons + "weapon1/txtmoney"));
 		// An exact balance is accepted and leaves 0.
-		Click(Shop + "weapon1/moneybutton");
+		Click(Weapons + "weapon1/moneybutton");
 		Assert.Equal(0, GameContextModel.Instance.bucks);
 		Assert.Equal("2,0,0", GameContextModel.Instance.weapons_day_buy_count);
 		// Owned now, so the second buy adds a part.
 		Assert.Equal("1,2", GameContextModel.Instance.list_own_guns_count);
-		Assert.Equal("265", Label(Shop + "weapon1/txtmoney"));
+		Assert.Equal("265", Label(Weapons + "weapon1/txtmoney"));
 
-		Click(Shop + "weapon1/moneybutton");
+		Click(Weapons + "weapon1/moneybutton");
 		Assert.True(Showing("UI_cash01"));
 		Assert.Equal("Bucks", Label("UIRoot/UI_cash01/txttitle"));
 		Assert.Equal("2,0,0", GameContextModel.Instance.weapons_day_buy_count);

@@ -163,7 +163,7 @@ public class TutorialTests : World
 		Assert.False(Part("arrow").GetComponent<TweenUIAnchor>().enabled);
 		Click("CombinedMenu/Touch_Gun");
 		Assert.True(Shown("arrow") && !Shown("finger"));
-		Click("UIRoot/UI_weapon01/supportlisttitlebg");
+		Click("UIRoot/UI_weapon01/gunlist/supportlisttitlebg");
 		Assert.True(Shown("finger"));
 		Assert.Equal(Find("UIRoot/UI_weapon01/showman/supportbox01").transform.position, Part("finger").GetComponent<TweenPosition>().to);
 		Assert.True(Saved("tap_to_support"));
@@ -264,8 +264,7 @@ public class TutorialTests : World
 		StartMenu();
 		Assert.False(Shown("arrow") || Shown("bg"));
 		Click("CombinedMenu/Touch_Map");
-		Assert.True(Showing("UI_main01"));
-		Click("UIRoot/UI_main01/missionbtn");
+		Assert.True(Showing("UI_mission01"));
 		Click("UIRoot/UI_mission01/mapTouch/maps/map01/C_1");
 		Assert.Null(Msg());
 		Assert.False(Shown("arrow"));

@@ -58,12 +58,10 @@ public abstract class World
 		}
 	}
 
-	/// <summary>Starts the program the way the host does: the scene table, then the Menu scene.</summary>
-	protected static void StartMenu()
+	/// <summary>Starts the program the way the host does on the device named (`low` for a low-end one).</summary>
+	protected static void StartMenu(params string[] device)
 	{
-		Scenes.Fill();
-		Application.LoadLevelAsync("Menu");
-		Engine.Run(1);
+		Program.Start(device);
 	}
 
 	protected static GameObject Find(string path)
