@@ -1,5 +1,5 @@
 // The start: plays Unity's part and no more. It sets the device's quality, fills the scene table,
-// loads "Menu", runs frames, and reads a player's commands from standard input, one a line.
+// loads the first scene, runs frames, and reads a player's commands from standard input, one a line.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -37,7 +37,8 @@ public static class Program
 
 	/// <summary>
 	/// Starts as the device does: a low-end device (`low`) plays on Low quality, set before the
-	/// first scene, Menu_Low, loads; any other plays Menu.
+	/// first scene, Menu_Low, loads; any other plays Menu. `Main` starts in the shooting scene
+	/// instead, played alone as the editor does.
 	/// </summary>
 	public static void Start(params string[] args)
 	{
@@ -46,7 +47,9 @@ public static class Program
 			GameLevel.Instance.gameLevelType = GameLevelType.Low;
 		}
 		Scenes.Fill();
-		Application.LoadLevelAsync(GameLevel.Instance.gameLevelType == GameLevelType.Low ? "Menu_Low" : "Menu");
+		Scenes.mainAlone = args.Contains("Main");
+		var scene = Scenes.mainAlone ? "Main" : "Menu";
+		Application.LoadLevelAsync(GameLevel.Instance.gameLevelType == GameLevelType.Low ? scene + "_Low" : scene);
 		Engine.Run(1);
 	}
 

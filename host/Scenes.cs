@@ -4,6 +4,9 @@ using UnityEngine;
 
 public static class Scenes
 {
+	/// <summary>Set when the host starts in the shooting scene, to play it alone as the editor does.</summary>
+	public static bool mainAlone;
+
 	public static void Fill()
 	{
 		Engine.Scenes["Menu"] = Engine.Scenes["Menu_Low"] = MenuScene;
@@ -56,6 +59,12 @@ public static class Scenes
 		ai.MonsterPrefab = (GameObject)Resources.Load("Prefab/Monster");
 		ai.MonsterHpPrefab = (GameObject)Resources.Load("UIPart/MonsterHp");
 		ai.MonsterHUDPrefab = (GameObject)Resources.Load("UIPart/MonsterHUD");
+		// Played alone, the scene starts its own screens and chain; loaded from the menu, it has them.
+		if (mainAlone)
+		{
+			mainAlone = false;
+			scene.AddComponent<FluxShooting>();
+		}
 	}
 
 	static void Prop(string path, string screen)

@@ -1,12 +1,12 @@
 /// <summary>
-/// The run level of the shooting scene. Start is 0, the first level: FluxShooting adds the
-/// tutorial middleware only then.
+/// The run level of the shooting scene. High is 0, and Start its other name: FluxShooting adds the
+/// tutorial middleware and ShootingStore sets the sky light only then.
 /// </summary>
 public enum RunLevel
 {
-	Start = 0,
+	High = 0,
+	Start = High,
 	Low,
-	High,
 }
 
 /// <summary>

@@ -111,6 +111,38 @@ public class MissionTests : World
 	}
 
 	[Fact]
+	public void HighMissionsLightTheirSky()
+	{
+		if (Isolated()) return;
+		Play(2);
+		Assert.Equal(ColorHelper.Instance.dusk_color, SkyColorManager.Instance.light.color);
+		Assert.Equal(ColorHelper.Instance.dusk_light_intensity, SkyColorManager.Instance.light.intensity);
+	}
+
+	[Fact]
+	public void MainStartedAloneBuildsItsOwnChainAndItsResultLoadsTheMenu()
+	{
+		if (Isolated()) return;
+		GameContextModel.Instance.tut_all_is_finish = true;
+		GameContextModel.Instance.current_mission_ID = "MissionInfo_02";
+		Program.Start("Main");
+		Assert.True(Showing("UI_shooting01"));
+		Assert.Equal("MissionInfo_02", AIContext.Instance.MissionID);
+		// The collect step is unfinished, and TutManager is in the chain that the scene built.
+		Assert.Equal("Search the trash to find the items.", Label("UIRoot/Other/tutmsgbox(Clone)/txtmsg"));
+		Hero().BaseData.Hp = 0;
+		Engine.Run(8);
+		Assert.Equal("MISSION FAILED", Label(Result + "txttitle"));
+		Click(Result + "back");
+		Engine.Run(1);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		// The menu starts as it does on a start, on the main screen, and its chain takes taps.
+		Assert.True(Showing("UI_main01"));
+		Click("UIRoot/UI_main01/missionbtn");
+		Assert.True(Showing("UI_mission01"));
+	}
+
+	[Fact]
 	public void HudShootsReloadsChangesGunAndUsesSupports()
 	{
 		if (Isolated()) return;
