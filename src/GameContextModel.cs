@@ -172,6 +172,7 @@ public class GameContextModel
 	public bool tut_skill_is_finish { get { return PlayerPrefs.GetInt("tut_skill_is_finish", 0) == 1; } set { PlayerPrefs.SetInt("tut_skill_is_finish", value ? 1 : 0); } }
 	public bool tut_fail_is_finish { get { return PlayerPrefs.GetInt("tut_fail_is_finish", 0) == 1; } set { PlayerPrefs.SetInt("tut_fail_is_finish", value ? 1 : 0); } }
 	public bool tut_collect_is_finish { get { return PlayerPrefs.GetInt("tut_collect_is_finish", 0) == 1; } set { PlayerPrefs.SetInt("tut_collect_is_finish", value ? 1 : 0); } }
+	public bool tut_protect_is_finish { get { return PlayerPrefs.GetInt("tut_protect_is_finish", 0) == 1; } set { PlayerPrefs.SetInt("tut_protect_is_finish", value ? 1 : 0); } }
 
 	// ---- Session only ----
 

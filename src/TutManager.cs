@@ -943,7 +943,7 @@ public class TutManager : UFMiddleware {
         if (m.tut_main_is_finish && m.tut_start_shop_is_finish && m.tut_shop_is_finish && m.tut_weapon_replace_is_finish
             && m.tut_support_replace_is_finish && m.tut_tap_to_support_is_finish && m.tut_start_mission_is_finish
             && m.tut_choose_mission_is_finish && m.tut_check_mission_is_finish && m.tut_skill_is_finish
-            && m.tut_collect_is_finish && m.tut_fail_is_finish)
+            && m.tut_collect_is_finish && m.tut_fail_is_finish && m.tut_protect_is_finish)
         {
             m.tut_all_is_finish = true;
         }
@@ -1121,6 +1121,7 @@ public class TutManager : UFMiddleware {
         try
         {
             isProtectDid = true;
+            GameContextModel.Instance.tut_protect_is_finish = true;
             getMsgBox().Hide();
             arrowTarget = null;
 

@@ -275,11 +275,15 @@ public class TutorialTests : World
 	public void LastStepEndsTheTutorialAndItsFlagIsSaved()
 	{
 		if (Isolated()) return;
-		Done("main", "start_shop", "shop", "weapon_replace", "support_replace", "tap_to_support", "start_mission", "choose_mission", "check_mission", "collect", "fail");
+		Done("main", "start_shop", "shop", "weapon_replace", "support_replace", "tap_to_support", "start_mission", "choose_mission", "check_mission", "skill", "collect", "fail");
+		PlayerPrefs.SetString("mission_new_mission", "MissionInfo_03");
 		StartMenu();
+		// The twelve other steps are saved, but the protect step has not run yet.
 		Assert.False(GameContextModel.Instance.tut_all_is_finish);
-		Click("CombinedMenu/Touch_Skill");
-		Click("UIRoot/Other/icon01(Clone)");
+		Play(3);
+		Assert.Equal("Protect the robot!", Msg());
+		Engine.Run(5);
+		Click(Hud + "panel01/stop01");
 		Assert.True(GameContextModel.Instance.tut_all_is_finish);
 		PlayerPrefs.Save();
 		Engine.Reset();
