@@ -44,8 +44,8 @@ public class BattleAgent : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A round ShootingStore has fired (its isShooting pulse) hits the monster nearest the hero if
-	/// it is within the gun's distance, for the gun's damage at its level.
+	/// A round ShootingStore has fired (its isShooting pulse) hits the target nearest the hero, a
+	/// monster or a car, if it is within the gun's distance, for the gun's damage at its level.
 	/// </summary>
 	static IEnumerator heroShot(Dictionary<string, object> state)
 	{
@@ -55,10 +55,11 @@ public class BattleAgent : MonoBehaviour
 			string weaponID = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == gunID).First().Weapon_ID;
 			WeaponInfoModel weapon = StaticDataManager.Instance.Weapon.Data.Where(e => e.ID == weaponID).First();
 			GameObject hero = AIContext.Instance.Hero;
-			GameObject monster = AIContext.Instance.GetClosedEnemy(hero);
-			if (monster && (monster.transform.position - hero.transform.position).magnitude <= InfoModelHelper.GetWeaponCurrentLevelDistance(weapon))
+			GameObject target = AIContext.Instance.Monsters.Concat(FindObjectsOfType(typeof(CarManager)).Cast<CarManager>().Select(e => e.gameObject))
+				.OrderBy(e => (e.transform.position - hero.transform.position).magnitude).FirstOrDefault();
+			if (target && (target.transform.position - hero.transform.position).magnitude <= InfoModelHelper.GetWeaponCurrentLevelDistance(weapon))
 			{
-				monster.GetCachedComponent<BattleAgent>().BaseData.Hp -= InfoModelHelper.GetWeaponCurrentLevelDmg(weapon);
+				target.GetCachedComponent<BattleAgent>().BaseData.Hp -= InfoModelHelper.GetWeaponCurrentLevelDmg(weapon);
 			}
 		}
 		yield break;

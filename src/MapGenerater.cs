@@ -8,7 +8,8 @@ using UnityEngine;
 /// spawn points the mission's SpawnInfo rows name for it (spawn_id), side by side across the far
 /// third of the part; the gates named in MapDoors (a comma list) on the border of part i and part
 /// i+1, handed to AIContext in that order; then StartPart, the part named before '#' in MapStart,
-/// with the start marker named after '#' in its near third. The map turns by InitAngle around y.
+/// with the start marker named after '#' in its near third. Each part carries a car in its middle,
+/// as the part's art does: it blows up when shot. The map turns by InitAngle around y.
 /// </summary>
 public class MapGenerater : MonoBehaviour
 {
@@ -17,6 +18,12 @@ public class MapGenerater : MonoBehaviour
 	public const float PartLength = 30;
 
 	public const float PointSpacing = 3;
+
+	public const float CarHp = 30;
+
+	public const float CarDmg = 100;
+
+	public const float CarDmgRange = 3;
 
 	public bool UseCurrent;
 	public string MapStart;
@@ -55,6 +62,15 @@ public class MapGenerater : MonoBehaviour
 			GameObject navMeshData = new GameObject("_NavMeshData_" + partNames[i]);
 			navMeshData.transform.parent = part.transform;
 			navMeshData.AddComponent<NavMeshData>();
+
+			GameObject car = new GameObject("Car");
+			car.transform.parent = part.transform;
+			car.transform.localPosition = Vector3.zero;
+			BattleAgent carAgent = car.AddComponent<BattleAgent>();
+			carAgent.BaseData.Hp = carAgent.BaseData.HpLimit = CarHp;
+			carAgent.BaseData.dmg = CarDmg;
+			carAgent.BaseData.dmg_range = CarDmgRange;
+			car.AddComponent<CarManager>();
 
 			List<string> points = spawns.Where(e => e.part_index == mp.Index).SelectMany(e => StringHelper.GetSplitList(e.spawn_id, ",")).Distinct().ToList();
 			for (int k = 0; k < points.Count; k++)

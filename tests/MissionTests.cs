@@ -217,29 +217,48 @@ public class MissionTests : World
 	}
 
 	[Fact]
-	public void CarBlowsUpOnceIntoItsDamagedModel()
+	public void ShotCarOfTheMapBlowsUpOnceIntoItsDamagedModel()
 	{
 		if (Isolated()) return;
 		Play(1);
+		var car = UnityEngine.Object.FindObjectOfType<CarManager>().gameObject;
 		var enemy = AIContext.Instance.Monsters[0];
-		var car = new GameObject("Car");
-		car.transform.position = enemy.transform.position;
-		var agent = car.AddComponent<BattleAgent>();
-		agent.BaseData.dmg = 1000;
-		agent.BaseData.dmg_range = 1;
-		car.AddComponent<CarManager>();
-		Engine.Run(0.1f);
-		var victims = AIContext.Instance.GetClosedEnemiesByDistnace(car, 1);
-		agent.BaseData.Hp = -1;
-		Engine.Run(0.1f);
-		Assert.Contains(enemy, victims);
-		Assert.Empty(victims.Intersect(AIContext.Instance.Monsters));
-		Assert.Equal(victims.Count, GameContextModel.Instance.og_enemy_killed);
-		Engine.Run(4.5f);
+		// The enemy stands behind the car, so the car is the nearer target.
+		enemy.GetComponent<DynamicNavMeshAgent>().enabled = false;
+		enemy.transform.position = car.transform.position + new Vector3(0, 0, 2);
+		AIContext.Instance.Hero.transform.position = car.transform.position - new Vector3(0, 0, 2);
+		Engine.Press(Find(Hud + "panel02/movebg1/move02"), true);
+		Engine.Run(1.5f);
+		Engine.Press(Find(Hud + "panel02/movebg1/move02"), false);
+		Assert.DoesNotContain(enemy, AIContext.Instance.Monsters);
+		Assert.Equal(1, GameContextModel.Instance.og_enemy_killed);
+		Engine.Run(3);
 		Assert.False(car.activeSelf);
 		Assert.Equal(1, GameContextModel.Instance.st_oildrum_explode);
 		var wreck = UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Single(e => e.name.StartsWith("DamagedCar"));
 		Assert.Equal(car.transform.position, wreck.position);
+	}
+
+	[Fact]
+	public void DefenseRobotWalksOnlyInPlayAndIsLostWhenEnemiesDestroyIt()
+	{
+		if (Isolated()) return;
+		GameContextModel.Instance.tut_all_is_finish = true;
+		GameContextModel.Instance.mission_new_mission = "MissionInfo_03";
+		StartMenu();
+		Choose(3);
+		Engine.Run(2);
+		var robot = AIContext.Instance.ProtectedItem.transform;
+		Assert.Equal(AIContext.Instance.Hero.transform.position, robot.position);
+		Click("UIRootLoading/UI_loading01/loading");
+		Hero().BaseData.Hp = Hero().BaseData.HpLimit = 10000;
+		Engine.Run(10);
+		Assert.True(robot.position.z > AIContext.Instance.Hero.transform.position.z);
+		Assert.False(GameContextModel.Instance.og_robot_end);
+		Assert.False(Showing("UI_failandsuccess01"));
+		Engine.Run(15);
+		Assert.True(GameContextModel.Instance.og_protectItem_hp <= 0);
+		Assert.Equal("MISSION FAILED", Label(Result + "txttitle"));
 	}
 
 	[Fact]
