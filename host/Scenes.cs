@@ -18,7 +18,7 @@ public static class Scenes
 		Tag("UIRoot/UI_weapon01/showman/supportbox01", "SupportBox1", 4);
 		Tag("UIRoot/UI_weapon01/showman/supportbox02", "SupportBox2", 6);
 		// Screen parts that the holders find by name and the tutorial by their full paths.
-		foreach (var part in new[] { "UI_shop01/panel01/content/crates/crate1", "UI_shop01/panel01/content/crates/crate2", "UI_shop01/panel01/content/crates/crate3", "UI_weapon01/gunlist/weaponListView", "UI_weapon01/gunlist/supportListView" })
+		foreach (var part in new[] { "UI_shop01/panel01/content/crates/crate1", "UI_shop01/panel01/content/crates/crate2", "UI_shop01/panel01/content/crates/crate3", "UI_weapon01/gunlist/weaponListView", "UI_weapon01/gunlist/supportListView", "UI_shopinfo01/part1/txtpart1name", "UI_shopinfo01/part1/txtpart1count", "UI_shopinfo01/part1/part1bg" })
 		{
 			GameObject.Find("UIRoot/" + part);
 		}

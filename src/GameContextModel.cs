@@ -36,9 +36,9 @@ public class GameContextModel
 
 	/// <summary>Crate contents for UI_shopinfo01: "bucks,weapons,part1rank,part1count,part2rank,part2count".</summary>
 	public static string crate1_info = "50-100,2,1,2,1,1";
-	public static string crate2_info = "100-200,2,2,2,1,2";
-	public static string crate3_info = "200-400,2,3,1,2,2";
-	public static string crate_limit_info = "500-1000,2,2,1,3,1";
+	public static string crate2_info = "100-200,2,0,0,2,2";
+	public static string crate3_info = "200-400,2,0,0,3,1";
+	public static string crate_limit_info = "500-1000,1,0,0,3,1";
 	/// <summary>The three daily weapon price curves, by rank (see ShopStore.getPrice).</summary>
 	public static string weapon_ranks_func = "0.2x^3+x^2+30x+200,11x^2+150x+500,10x^3+100x^2+1000x+3000";
 

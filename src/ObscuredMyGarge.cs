@@ -243,6 +243,7 @@ public class WeaponItem
                 star2.Show();
                 star3.Show();
             }
+            txtlv.Show();
             txtlv.UILabel().text = "Lv." + state.Item5;
             upgrade.SetActiveRecursively(state.Item6);
         }

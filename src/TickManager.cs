@@ -68,8 +68,9 @@ public class TickManager : MonoBehaviour
 			new UFAction("Action_HandleShopWeaponTime").Dispatch();
 		}
 
-		// The shop's weapons of the day are rolled again when the day changes.
-		if (ShopWeaponClock.GetNow() >= weaponChangeTime)
+		// The shop's weapons of the day are rolled again when the day changes, but not while the
+		// shop is the current screen: its own entry then draws the new weapons at their prices.
+		if (show != "UI_shop01" && ShopWeaponClock.GetNow() >= weaponChangeTime)
 		{
 			weaponChangeTime = ShopWeaponClock.GetShopWeaponChangeTime();
 			PlayerPrefs.SetString("shop_weapon_change_time", weaponChangeTime.ToString());

@@ -213,7 +213,7 @@ public class ShopTests : World
 		var info = GameContextModel.crate2_info.Split(',');
 		Assert.Equal(info[0], Label("UIRoot/UI_shopinfo01/txtbuckscount"));
 		Assert.Equal(info[1], Label("UIRoot/UI_shopinfo01/txtweaponcount"));
-		Assert.Equal("X" + info[3], Label("UIRoot/UI_shopinfo01/txtpart1count"));
+		Assert.Equal("X" + info[5], Label("UIRoot/UI_shopinfo01/txtpart2count"));
 		Click("UIRoot/UI_shopinfo01/close_button");
 		Assert.True(Showing("UI_shop01"));
 	}
@@ -245,6 +245,25 @@ public class ShopTests : World
 		Assert.Equal("0,0,0", GameContextModel.Instance.weapons_day_buy_count);
 		Assert.Equal(3, Item(GameContextModel.Instance.shop_daily_weapon3).rank);
 		Assert.Equal(ClientBuildData.ShopWeaponClock.GetShopWeaponChangeTime().ToString(), PlayerPrefs.GetString("shop_weapon_change_time"));
+	}
+
+	[Fact]
+	public void TheDailyWeaponsStayWhileTheShopShowsSoEachIsChargedAtItsCountsPrice()
+	{
+		if (Isolated()) return;
+		PlayerPrefs.SetString("weapons_day_buy_count", "3,1,0");
+		var change = DateTime.Now.AddSeconds(3);
+		PlayerPrefs.SetString("shop_weapon_change_time", change.ToString());
+		Start(0, 1000);
+		Click("UIRoot/UI_main01/shopbtn");
+		Click(Shop + "weaponbtn");
+		// The change time is the device's own clock: wait in the shop until it has passed.
+		System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(Math.Max(0, (change - DateTime.Now).TotalMilliseconds) + 50));
+		Engine.Run(1.5f);
+		Click(Shop + "weapon1/moneybutton");
+		// The charge is the price of the slot's count before this buy: 200, 231, 265, 304.
+		int count = int.Parse(GameContextModel.Instance.weapons_day_buy_count.Split(',')[0]);
+		Assert.Equal(new[] { 200, 231, 265, 304 }[count - 1], 1000 - GameContextModel.Instance.bucks);
 	}
 
 	[Fact]

@@ -49,6 +49,9 @@ public class WeaponTests : World
 		Click(W + "rightmove");
 		Assert.Equal("2/2", Label(W + "txtpage"));
 		Assert.Equal("Assault Rifle", Label(W + "gunlist/weaponListView/0/txtname"));
+		Click(W + "leftmove");
+		// Back on page 1, the cells that were empty on page 2 show their levels again.
+		Assert.Equal(new[] { "Lv.1", "Lv.1", "Lv.2", "Lv.1" }, Enumerable.Range(0, 4).Select(i => W + "gunlist/weaponListView/" + i + "/txtlv").Where(e => Find(e).activeSelf).Select(Label));
 		Click(W + "supportlisttitlebg");
 		Assert.Equal(new[] { "Medkit", "Sentry Gun", "Fire Trap", "Bear Trap" }, Cells("gunlist/supportListView"));
 		Click(W + "rightmoveicon");
