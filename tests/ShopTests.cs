@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -25,6 +26,13 @@ public class ShopTests : World
 	static ItemInfoModel Item(string id)
 	{
 		return StaticDataManager.Instance.ItemInfo.Data.First(e => e.ID == id);
+	}
+
+	/// <summary>The golds that the open box gave back, as its store drew them.</summary>
+	static int BoxGolds()
+	{
+		var drawn = (List<Tuple<int, ItemInfoModel, int, int>>)UFStore<BoxStore>.Instance.CreateBindingDict()["boxState"];
+		return drawn.Where(e => e.Item1 == 2).Sum(e => e.Item3);
 	}
 
 	/// <summary>Taps through every reward of the open box.</summary>
@@ -118,8 +126,8 @@ public class ShopTests : World
 		Assert.StartsWith("01:59:5", Label(Crates + "crate1/txttime"));
 
 		Click(Crates + "crate1/moneybutton");
-		// The skip costs the finish price (20); the box may give back up to 3.
-		Assert.InRange(GameContextModel.Instance.golds, 5, 8);
+		// The skip costs the finish price (20); the box gives back what it drew.
+		Assert.Equal(25 - 20 + BoxGolds(), GameContextModel.Instance.golds);
 		Assert.True(Showing("UI_box01"));
 		Assert.False(GameContextModel.Instance.crate_is_unlocking);
 		Assert.Equal("", GameContextModel.Instance.crate_finish_time);
@@ -138,14 +146,14 @@ public class ShopTests : World
 		Click("UIRoot/UI_main01/shopbtn");
 		Assert.Equal("OPEN-NOW", Label(Crates + "crate1/txtstate"));
 		// The crate clock is the device's own: wait until it has passed the finish time.
-		System.Threading.Thread.Sleep(finish - DateTime.Now + TimeSpan.FromMilliseconds(50));
+		System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(Math.Max(0, (finish - DateTime.Now).TotalMilliseconds) + 50));
 		Engine.Run(1);
 		Assert.Equal("UNLOCKED", Label(Crates + "crate1/txtlockstate"));
 		Assert.Equal("True,False,False", game.crates_is_open);
 		// A paid skip at price 0 charges nothing.
 		Click(Crates + "crate1/statebutton");
 		Assert.True(Showing("UI_box01"));
-		Assert.InRange(game.golds, 0, 3);
+		Assert.Equal(BoxGolds(), game.golds);
 		Assert.Equal("False,False,False", game.crates_is_open);
 	}
 
