@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -26,6 +27,13 @@ public class ShopTests : World
 	static ItemInfoModel Item(string id)
 	{
 		return StaticDataManager.Instance.ItemInfo.Data.First(e => e.ID == id);
+	}
+
+	/// <summary>The golds that the open box gave back, as its store drew them.</summary>
+	static int BoxGolds()
+	{
+		var drawn = (List<Tuple<int, ItemInfoModel, int, int>>)UFStore<BoxStore>.Instance.CreateBindingDict()["boxState"];
+		return drawn.Where(e => e.Item1 == 2).Sum(e => e.Item3);
 	}
 
 	/// <summary>Taps through every reward of the open box.</summary>
@@ -119,8 +127,8 @@ public class ShopTests : World
 		Assert.StartsWith("01:59:5", Label(Crates + "crate1/txttime"));
 
 		Click(Crates + "crate1/moneybutton");
-		// The skip costs the finish price (20); the box may give back up to 3.
-		Assert.InRange(GameContextModel.Instance.golds, 5, 8);
+		// The skip costs the finish price (20); the box gives back what it drew.
+		Assert.Equal(25 - 20 + BoxGolds(), GameContextModel.Instance.golds);
 		Assert.True(Showing("UI_box01"));
 		Assert.False(GameContextModel.Instance.crate_is_unlocking);
 		Assert.Equal("", GameContextModel.Instance.crate_finish_time);
@@ -139,14 +147,14 @@ public class ShopTests : World
 		Click("UIRoot/UI_main01/shopbtn");
 		Assert.Equal("OPEN-NOW", Label(Crates + "crate1/txtstate"));
 		// The crate clock is the device's own: wait until it has passed the finish time.
-		System.Threading.Thread.Sleep(finish - DateTime.Now + TimeSpan.FromMilliseconds(50));
+		System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(Math.Max(0, (finish - DateTime.Now).TotalMilliseconds) + 50));
 		Engine.Run(1);
 		Assert.Equal("UNLOCKED", Label(Crates + "crate1/txtlockstate"));
 		Assert.Equal("True,False,False", game.crates_is_open);
 		// A paid skip at price 0 charges nothing.
 		Click(Crates + "crate1/statebutton");
 		Assert.True(Showing("UI_box01"));
-		Assert.InRange(game.golds, 0, 3);
+		Assert.Equal(BoxGolds(), game.golds);
 		Assert.Equal("False,False,False", game.crates_is_open);
 	}
 
@@ -214,7 +222,7 @@ public class ShopTests : World
 		var info = GameContextModel.crate2_info.Split(',');
 		Assert.Equal(info[0], Label("UIRoot/UI_shopinfo01/txtbuckscount"));
 		Assert.Equal(info[1], Label("UIRoot/UI_shopinfo01/txtweaponcount"));
-		Assert.Equal("X" + info[3], Label("UIRoot/UI_shopinfo01/txtpart1count"));
+		Assert.Equal("X" + info[5], Label("UIRoot/UI_shopinfo01/txtpart2count"));
 		Click("UIRoot/UI_shopinfo01/close_button");
 		Assert.True(Showing("UI_shop01"));
 	}
@@ -246,6 +254,25 @@ public class ShopTests : World
 		Assert.Equal("0,0,0", GameContextModel.Instance.weapons_day_buy_count);
 		Assert.Equal(3, Item(GameContextModel.Instance.shop_daily_weapon3).rank);
 		Assert.Equal(ClientBuildData.ShopWeaponClock.GetShopWeaponChangeTime().ToString(), PlayerPrefs.GetString("shop_weapon_change_time"));
+	}
+
+	[Fact]
+	public void TheDailyWeaponsStayWhileTheShopShowsSoEachIsChargedAtItsCountsPrice()
+	{
+		if (Isolated()) return;
+		PlayerPrefs.SetString("weapons_day_buy_count", "3,1,0");
+		var change = DateTime.Now.AddSeconds(3);
+		PlayerPrefs.SetString("shop_weapon_change_time", change.ToString());
+		Start(0, 1000);
+		Click("UIRoot/UI_main01/shopbtn");
+		Click(Shop + "weaponbtn");
+		// The change time is the device's own clock: wait in the shop until it has passed.
+		System.Threading.Thread.Sleep(TimeSpan.FromMilliseconds(Math.Max(0, (change - DateTime.Now).TotalMilliseconds) + 50));
+		Engine.Run(1.5f);
+		Click(Weapons + "weapon1/moneybutton");
+		// The charge is the price of the slot's count before this buy: 200, 231, 265, 304.
+		int count = int.Parse(GameContextModel.Instance.weapons_day_buy_count.Split(',')[0]);
+		Assert.Equal(new[] { 200, 231, 265, 304 }[count - 1], 1000 - GameContextModel.Instance.bucks);
 	}
 
 	[Fact]
