@@ -40,6 +40,7 @@ public static class Scenes
 		scene.AddComponent<TickManager>();
 		scene.AddComponent<FluxMenu>();
 	}
+
 	static void MainScene()
 	{
 		var hero = new GameObject("Hero") { tag = "Hero" };
