@@ -791,10 +791,10 @@ public class AIContext : MonoBehaviour {
 		int end = 0;
 
 		// Picks the slice of trash_n_opened that belongs to the current part. Parts are 1-based
-		// here, and PartTrashCount holds per-part counts, not running totals. Example: with counts
-		// {2,3,4} and part 2, start is 2 and end is 3.
+		// here, and PartTrashCount holds per-part counts, not running totals, so start sums the
+		// earlier parts. Example: with counts {2,3,4} and part 3, start is 5 and end is 4.
 		if (currentPartIndex != 1 && currentPartIndex != MaxPart) {
-			start = PartTrashCount [currentPartIndex - 2];
+			start = PartTrashCount.Take (currentPartIndex - 1).Sum ();
 			end = PartTrashCount [currentPartIndex - 1];
 		} else if (currentPartIndex == 1 && currentPartIndex == MaxPart) {
 			start = 0;
@@ -803,8 +803,8 @@ public class AIContext : MonoBehaviour {
 			start = 0;
 			end = PartTrashCount [currentPartIndex - 1];
 		} else if(currentPartIndex != 1 && currentPartIndex == MaxPart) {
-			start = PartTrashCount [currentPartIndex - 1];
-			end = TrashCount;
+			start = PartTrashCount.Take (currentPartIndex - 1).Sum ();
+			end = PartTrashCount [currentPartIndex - 1];
 		}
 		// Checks the trash_n_opened flags from start onward, and the part counts as opened only
 		// when none is false. Take(end) uses end as a count, not an index. A range with no entries

@@ -127,7 +127,8 @@ public class AchievementStore : UFStore<AchievementStore>
 
                 if (val < data[i].gc_value)
                 {
-                    groupState[groupid] = new System.Tuple<int, int, int>(i + 1, data.Count, val);
+                    // A step still in progress has earned the stars of the steps before it only.
+                    groupState[groupid] = new System.Tuple<int, int, int>(i, data.Count, val);
                     jinxingzhong.Add(data[i]);
                     break;
                 }

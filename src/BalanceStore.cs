@@ -234,9 +234,9 @@ public class BalanceStore : UFStore<BalanceStore>
 				// 更新掉落壳的UI显示
 				boxCount = crates_list.Count;
 
-                // Sets the flag only when the hero ends a Boss mission at exactly full HP.
+                // Sets the flag when the hero ends a Boss mission with at least 75% of full HP.
                 if (currentMission.type == "Boss"
-                    && AIContext.Instance.Hero.GetCachedComponentInChildren<BattleAgent>().BaseData.Hp == AIContext.Instance.Hero.GetCachedComponentInChildren<BattleAgent>().BaseData.HpLimit)
+                    && AIContext.Instance.Hero.GetCachedComponentInChildren<BattleAgent>().BaseData.Hp >= AIContext.Instance.Hero.GetCachedComponentInChildren<BattleAgent>().BaseData.HpLimit * 0.75f)
                 {
                     GameContextModel.Instance.st_75hp_killboss = 1;
                 }

@@ -425,7 +425,7 @@ public class BalanceUIHolder : UFUIHolder<BalanceUIHolder>
 				{
 					t+=0.1f;
 					star03.UISprite().spriteName = "star03";
-					AnimationCurve ac = star01.GetCachedComponent<UIProperty>().animationCurve;
+					AnimationCurve ac = star03.GetCachedComponent<UIProperty>().animationCurve;
 					star03.GetCachedComponent<UIStretch>().relativeSize = new Vector2(ac.Evaluate(t)*rs.x,ac.Evaluate(t)*rs.y);
 					yield return null;
 				}

@@ -206,7 +206,7 @@ public class BoxHolder : UFUIHolder<BoxHolder>
 				box.transform.SetLocalPositionY(Mathf.Lerp(500,0,box.GetCachedComponent<UIProperty>().animationCurve.Evaluate(t)));
 				yield return null;
 			}
-			txttap.UILabel().alpha = 0;
+			txttap.UILabel().alpha = 1;
 
 			t = 0f;
 			while (t < 1)
@@ -334,7 +334,9 @@ public class BoxHolder : UFUIHolder<BoxHolder>
 				txtname.UILabel().text = boxState[index].Item2.name;
 
 				// Rank 1 shows one star, rank 2 shows two, and rank 3 shows all three. Stars
-				// hidden for a lower rank are never shown again.
+				// hidden for an earlier, lower rank are shown again first.
+				star01.Show();
+				star02.Show();
 				if(boxState[index].Item2.rank == 1)
 				{
 					star01.Hide();

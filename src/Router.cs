@@ -293,6 +293,12 @@ public class UIRouter : UFMiddleware
                                    while(uiStack.Count() > 0 && uiStack.Peek() != currentShow){
                                       uiStack.Pop();
                                    }
+                                   // A window opened from the dialog has replaced the stack: the
+                                   // dialog goes back over the window it was opened on.
+                                   if(uiStack.Count() == 0){
+                                      uiStack.Push(uiHistory.Where(e=>e.Item2 == UIType.Win).Select(e=>e.Item1).DefaultIfEmpty("UI_main01").First());
+                                      uiStack.Push(currentShow);
+                                   }
                                    showTop();
                                    yield return UFDispatcher.RunCoroutine(
                                    	        Next(

@@ -707,6 +707,9 @@ public class ShootingStore : UFStore<ShootingStore>
 				}
 				else if (currentGunBullets[gunID] <= 0)
 				{
+					// A reload already running is not started again.
+					if (isColdTime)
+						break;
 					SoundManager.Instance.PlayOneShot(SoundManager.Instance.fx_reload_2);
 					AIContext.Instance.Run(countdown());
 				}
@@ -883,10 +886,12 @@ public class ShootingStore : UFStore<ShootingStore>
                     break;
 
                 // A support can be used only with stock left. The cooldown flag does not block it,
-                // so using it again restarts the countdown.
+                // so using it again stops the running countdown and starts it over.
                 if(support1Count > 0)
                 {
-                    forceSupport01CloseCountdown = false;
+                    forceSupport01CloseCountdown = isSupport01ColdTime;
+                    while (forceSupport01CloseCountdown)
+                        yield return null;
                     AIContext.Instance.Hero.GetCachedComponent<BattleAgent>().AddSkill(new Skill(gpToSupport[GameContextModel.Instance.hero_support1_ID].Skill_ID,gpToSupport[GameContextModel.Instance.hero_support1_ID].ID, SkillCastorType.Support));
 
                     support1Count--;
@@ -932,7 +937,9 @@ public class ShootingStore : UFStore<ShootingStore>
 
                 if(support2Count > 0)
                 {
-                    forceSupport02CloseCountdown = false;
+                    forceSupport02CloseCountdown = isSupport02ColdTime;
+                    while (forceSupport02CloseCountdown)
+                        yield return null;
                     AIContext.Instance.Hero.GetCachedComponent<BattleAgent>().AddSkill(new Skill(gpToSupport[GameContextModel.Instance.hero_support2_ID].Skill_ID,gpToSupport[GameContextModel.Instance.hero_support2_ID].ID, SkillCastorType.Support));
 
                     support2Count--;
@@ -983,7 +990,11 @@ public class ShootingStore : UFStore<ShootingStore>
                 if (AIContext.Instance && AIContext.Instance.FinishGame)
                     break;
                 
-                forceTestGunCloseCountdown = false;
+                // A trial still running is ended first, so it gives back its gun before prevGun is
+                // read from gunID.
+                forceTestGunCloseCountdown = isTestGunTime;
+                while (forceTestGunCloseCountdown)
+                    yield return null;
 
                 // prevGun is read by testGunCountdown to restore the gun, so it must be set before
                 // gunID changes.

@@ -123,11 +123,10 @@ public class ShopWeaponItem {
             txtweaponcount.UILabel ().text =gunState.Item1.ToString()+"/"+gunState.Item2.ToString();
         }
         
-        // When Item2 is 0 this divides by zero in float, giving Infinity or NaN rather than an
-        // exception.
-        progross.UISprite().fillAmount = gunState.Item1 * 1.0f / gunState.Item2;
+        // At max level (Item2 0) the bar is full and there is no upgrade, as in the box.
+        progross.UISprite().fillAmount = gunState.Item2 == 0 ? 1 : gunState.Item1 * 1.0f / gunState.Item2;
         // Example: 10 owned of 10 needed shows the flash and arrow and allows the upgrade tap.
-        if (gunState.Item1 >= gunState.Item2) {
+        if (gunState.Item2 != 0 && gunState.Item1 >= gunState.Item2) {
             flashlight.Show ();
             arrow.Show ();
             canUpgrade = true;

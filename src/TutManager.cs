@@ -72,6 +72,7 @@ public class TutManager : UFMiddleware {
                             var icon01clone = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(icon01);
                             icon01clone.UISprite().color = UnityEngine.Color.white;
                             icon01clone.transform.parent = GameObject.Find("UIRoot/Other").transform;
+                            icon01clone.transform.localScale = UnityEngine.Vector3.one;
                             icon01clone.UISprite().depth = 2;
                             // The clone gets a new BoxCollider sized to its sprite so it receives
                             // NGUI clicks.
@@ -706,14 +707,13 @@ public class TutManager : UFMiddleware {
                         }
                         else
                         {
-                            // First() throws when no TrashManager has Index 0, and nothing here
-                            // catches it; the exception goes out of the enumerator.
+                            // With no TrashManager of Index 0 left, there is nothing to point at.
                             TrashManager trash = UnityEngine.Object.FindObjectsOfType(typeof(TrashManager)).Cast<TrashManager>().Where((TrashManager e) =>
                             {
                                 return e.Index == 0;
-                            }).First();
+                            }).FirstOrDefault();
 
-                            if (trash.enabled)
+                            if (trash && trash.enabled)
                             {
                                 stopArrowLoop = false;
                                 useMainCamera = true;
@@ -742,11 +742,11 @@ public class TutManager : UFMiddleware {
                         }
                         else
                         {
-                            RobotManager robot = UnityEngine.Object.FindObjectsOfType(typeof(RobotManager)).Cast<RobotManager>().First();
+                            RobotManager robot = UnityEngine.Object.FindObjectsOfType(typeof(RobotManager)).Cast<RobotManager>().FirstOrDefault();
 
                             // The robot arrow is restored only while the five-second protect hint
-                            // is still running.
-                            if (!isProtectDid)
+                            // is still running and the robot is still there.
+                            if (!isProtectDid && robot)
                             {
                                 stopArrowLoop = false;
                                 useMainCamera = true;

@@ -598,8 +598,8 @@ public class WeaponStore : UFStore<WeaponStore>
                 break;
             case "Action_UpgradeWeapon":
                 // Parts are checked against the cached selection values, so these must be current
-                // for the selected weapon.
-                if (selectedWeaponCount >= selectedWeaponUpgradeCount)
+                // for the selected weapon; a weapon at max level needs 0 parts and is not upgraded.
+                if (selectedWeaponCount >= selectedWeaponUpgradeCount && !selectedWeaponLevelIsMax)
                 {
                     // The level is raised first and then checked against the damage list length; a
                     // level past the end is reset to length minus 1 without spending parts.
