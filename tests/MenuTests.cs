@@ -232,6 +232,15 @@ public class MenuTests : World
 		Engine.Run(0.2f);
 		Assert.Equal("Action_HandleViewInside_UI_main01", recorder.seen.Last().Type);
 		Assert.Equal(1f, Time.timeScale);
+
+		// Back from a window opened on a dialog shows the dialog again, over its window, so a
+		// further dialog can open on it.
+		new UFAction("Action_ShowDialog").AddProp("currentShow", "UI_setting01").Dispatch();
+		new UFAction("Action_ShowWindow").AddProp("currentShow", "UI_shop01").Dispatch();
+		new UFAction("Action_HistroyBack").Dispatch();
+		new UFAction("Action_ShowDialog").AddProp("currentShow", "UI_credit").Dispatch();
+		Engine.Run(0.2f);
+		Assert.Equal(new[] { "Action_HandleViewInside_UI_setting01", "Action_HandleViewInside_UI_credit" }, recorder.seen.Skip(recorder.seen.Count - 2).Select(e => e.Type));
 	}
 
 	[Fact]

@@ -173,6 +173,48 @@ public class MissionTests : World
 	}
 
 	[Fact]
+	public void FirePressedDuringAReloadStartsNoSecondReload()
+	{
+		if (Isolated()) return;
+		GameContextModel.Instance.hero_gun2_ID = "shotgun_01";
+		Play(1);
+		Hero().BaseData.Hp = Hero().BaseData.HpLimit = 10000;
+		Engine.Press(Find(Hud + "panel02/movebg1/move02"), true);
+		Engine.Run(0.5f);
+		Engine.Press(Find(Hud + "panel02/movebg1/move02"), false);
+		Click(Hud + "changegun");
+		Assert.Equal("0/12", Label(Hud + "changegun/txtbullets"));
+		// Fire pressed on the empty gun while it reloads, then a switch, which stops the reload.
+		new UFAction("Action_Shooting").Dispatch();
+		Engine.Run(0.2f);
+		Click(Hud + "changegun/changebullets");
+		new UFAction("Action_Shooting").Dispatch();
+		Engine.Run(2);
+		Assert.Equal("5/6", Label(Hud + "changegun/txtbullets"));
+	}
+
+	[Fact]
+	public void ASecondTrialBoxStartsTheTrialOverAndItsEndGivesTheGunBack()
+	{
+		if (Isolated()) return;
+		Play(2);
+		Hero().BaseData.Hp = Hero().BaseData.HpLimit = 10000;
+		var box = UnityEngine.Object.FindObjectOfType<TestBoxManager>();
+		var trial = box.ItemInfo;
+		AIContext.Instance.Hero.transform.position = box.transform.position;
+		Engine.Run(5);
+		var second = new GameObject("Box_02").AddComponent<TestBoxManager>();
+		second.ItemInfo = trial;
+		second.transform.position = AIContext.Instance.Hero.transform.position;
+		// Past the end of the first trial, the second still runs its whole time.
+		Engine.Run(6);
+		Assert.Equal("INF/INF", Label(Hud + "changegun/txtbullets"));
+		Engine.Run(4.5f);
+		Assert.Equal("handgun_01", GameContextModel.Instance.current_gun);
+		Assert.Equal("12/12", Label(Hud + "changegun/txtbullets"));
+	}
+
+	[Fact]
 	public void TrialGunSurvivesPauseEndsOnReloadAndGivesTheGunBack()
 	{
 		if (Isolated()) return;
@@ -253,6 +295,35 @@ public class MissionTests : World
 		Engine.Run(1.5f);
 		Assert.Equal(2, AIContext.Instance.currentPartIndex);
 		Assert.Equal(2, AIContext.Instance.Monsters.Count);
+	}
+
+	[Fact]
+	public void TrashOfTheLastPartCountsAsOpenedOnlyWhenAllOfItIs()
+	{
+		if (Isolated()) return;
+		// Mission 2 with two of its three containers in its second and last part.
+		foreach (var row in StaticDataManager.Instance.SpawnInfo.Data.Where(e => e.ID == "SpawnInfo_203" || e.ID == "SpawnInfo_204"))
+		{
+			row.part_index = 2;
+		}
+		Play(2);
+		Hero().BaseData.Hp = Hero().BaseData.HpLimit = 10000;
+		var trash = UnityEngine.Object.FindObjectsOfType(typeof(TrashManager)).Cast<TrashManager>().OrderBy(e => e.Index).ToList();
+		foreach (var enemy in AIContext.Instance.Monsters.ToList())
+		{
+			enemy.GetCachedComponent<BattleAgent>().BaseData.Hp = 0;
+		}
+		AIContext.Instance.Hero.transform.position = trash[0].transform.position;
+		Engine.Run(1);
+		AIContext.Instance.Hero.transform.position = AIContext.Instance.MapDoors[0].transform.position;
+		Engine.Run(1.5f);
+		Assert.Equal(2, AIContext.Instance.currentPartIndex);
+		AIContext.Instance.Hero.transform.position = trash[2].transform.position;
+		Engine.Run(0.5f);
+		Assert.False(AIContext.Instance.CurrentTrashOpened[1]);
+		AIContext.Instance.Hero.transform.position = trash[1].transform.position;
+		Engine.Run(0.5f);
+		Assert.True(AIContext.Instance.CurrentTrashOpened[1]);
 	}
 
 	[Fact]

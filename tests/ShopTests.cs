@@ -187,6 +187,24 @@ public class ShopTests : World
 	}
 
 	[Fact]
+	public void ARankThreeWeaponAfterALowerOneShowsAllThreeStars()
+	{
+		if (Isolated()) return;
+		Start(180, 0);
+		Click("UIRoot/UI_main01/shopbtn");
+		// Crate_02 draws a rank-2 weapon at least, Crate_03 a rank-3 one, shown last.
+		Click(Crates + "crate2/moneybutton");
+		Engine.Run(8);
+		TapThroughBox();
+		Click(Crates + "crate3/moneybutton");
+		Engine.Run(8);
+		Click("UIRoot/UI_box01/_bg");
+		Engine.Run(1);
+		Assert.Equal(3, StaticDataManager.Instance.ItemInfo.Data.First(e => e.name == Label("UIRoot/UI_box01/txtname")).rank);
+		Assert.All(new[] { "star01", "star02", "star03" }, e => Assert.True(Find("UIRoot/UI_box01").FindChild(e).activeSelf));
+	}
+
+	[Fact]
 	public void TheLimitedOfferCountsDownSellsTheCrateLimitBoxAndLeavesTheMainMenu()
 	{
 		if (Isolated()) return;
@@ -241,6 +259,25 @@ public class ShopTests : World
 		Assert.Equal("handgun_01,shotgun_01", game.list_own_guns);
 		Assert.InRange(int.Parse(game.list_own_guns_count.Split(',')[1]), 2, 4);
 		Assert.Equal(1, game.st_box_opened);
+	}
+
+	[Fact]
+	public void ADailyWeaponAtMaxLevelShowsAFullBarAndOffersNoUpgrade()
+	{
+		if (Isolated()) return;
+		PlayerPrefs.SetString("shop_daily_weapon1", "handgun_01");
+		PlayerPrefs.SetString("shop_daily_weapon2", "sniper_01");
+		PlayerPrefs.SetString("shop_daily_weapon3", "ray_01");
+		PlayerPrefs.SetString("list_own_guns_level", "5");
+		Start(0, 0);
+		Click("UIRoot/UI_main01/shopbtn");
+		Click(Shop + "weaponbtn");
+		Assert.EndsWith("/MAX", Label(Weapons + "weapon1/txtweaponcount"));
+		Assert.Equal(1f, Find(Weapons + "weapon1/progross").UISprite().fillAmount);
+		Assert.False(Find(Weapons + "weapon1/flashlight").activeSelf);
+		Click(Weapons + "weapon1/prograssbg");
+		Assert.True(Showing("UI_shop01"));
+		Assert.False(Showing("UI_weapon01"));
 	}
 
 	[Fact]
