@@ -650,8 +650,7 @@ public class AIContext : MonoBehaviour {
 			if (stringCache.ContainsKey (ids)) {
 				return stringCache [ids] [UnityEngine.Random.Range (0, stringCache [ids].Length)];
 			} else {
-				var strs = ids.Split (',');
-				stringCache [ids] = strs;
+				stringCache [ids] = ids.Split (',');
 				return stringCache [ids] [UnityEngine.Random.Range (0, stringCache [ids].Length)];
 			}
 		} else {
@@ -675,9 +674,8 @@ public class AIContext : MonoBehaviour {
 		GameObject part = FindObjectsOfType (typeof(MapPart)).Select(e=>e as MapPart).Where(e=>e.Index == sim.part_index).
 			First().gameObject;
 		GameObject point = part.FindChild(getSpwanId (sim.spawn_id));
-		String id  =charInfoID ;
 		GenCharInfo gci = new GenCharInfo ();
-		gci.CharInfo = StaticDataManager.Instance.CharInfo.Data.Where (e => e.ID == id).First ();
+		gci.CharInfo = StaticDataManager.Instance.CharInfo.Data.Where (e => e.ID == charInfoID).First ();
 		// A missing point is allowed here, and chars spawn at the origin anyway.
 		gci.SpawnerPoint = point? point.transform:null;
 		gci.MissionInfo = missionInfo;

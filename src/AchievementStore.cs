@@ -150,10 +150,6 @@ public class AchievementStore : UFStore<AchievementStore>
 
     public override Dictionary<string, object> GetInitState()
     {
-        Dictionary<string, object> _StateMap = new Dictionary<string, object>()
-        {
-        };
-
-        return _StateMap;
+        return new Dictionary<string, object>();
     }
 }

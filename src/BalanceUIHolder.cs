@@ -267,8 +267,8 @@ public class BalanceUIHolder : UFUIHolder<BalanceUIHolder>
 		cashmask.Hide();
 		goshop.Hide();
 		// The title bands start at zero size and grow in the first loop below.
-		missiontitlebg01.GetCachedComponent<UIStretch>().relativeSize = new Vector2(0,0);
-		missiontitlebg02.GetCachedComponent<UIStretch>().relativeSize = new Vector2(0,0);
+		missiontitlebg01.GetCachedComponent<UIStretch>().relativeSize = Vector2.zero;
+		missiontitlebg02.GetCachedComponent<UIStretch>().relativeSize = Vector2.zero;
 		missiontitlebg01.Hide();
 		missiontitlebg02.Hide();
 		

@@ -33,7 +33,7 @@ public class ColorHelper
             case 3:
                 return Instance.color3;
             default:
-                return new Color(1f, 1f, 1f, 1f);
+                return Color.white;
         }
     }
 

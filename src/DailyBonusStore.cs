@@ -169,10 +169,6 @@ public class DailyBonusStore : UFStore<DailyBonusStore>
 
     public override Dictionary<string, object> GetInitState()
     {
-        Dictionary<string, object> _StateMap = new Dictionary<string, object>()
-        {
-        };
-
-        return _StateMap;
+        return new Dictionary<string, object>();
     }
 }

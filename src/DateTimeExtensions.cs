@@ -4,14 +4,12 @@ namespace Airfight
 {
     public static class DateTimeExtensions
     {
-        private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
         /// <summary>
         /// Whole seconds since 1970-01-01 UTC.
         /// </summary>
         public static long ToUnixTime(this DateTime time)
         {
-            return (long)(time.ToUniversalTime() - Epoch).TotalSeconds;
+            return (long)(time.ToUniversalTime() - DateTime.UnixEpoch).TotalSeconds;
         }
     }
 }

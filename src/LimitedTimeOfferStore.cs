@@ -24,9 +24,7 @@ public class LimitedTimeOfferStore : UFStore<LimitedTimeOfferStore>
 	/// </summary>
 	public static DateTime GetNow()
 	{
-		var now = DateTime.Now;
-
-		return now;
+		return DateTime.Now;
 	}
 
 	public static DateTime GetFinishTime()
@@ -66,8 +64,7 @@ public class LimitedTimeOfferStore : UFStore<LimitedTimeOfferStore>
 	{
 		var totalDis = GetFinishTime() - GetNow();
 		var totalSec = (int)totalDis.TotalSeconds;
-		var hour = totalSec / 3600;
-		return hour;
+		return totalSec / 3600;
 	}
 
 	public override IEnumerator Execute (UFAction action)

@@ -113,7 +113,7 @@ public class MainUIHolder:UFUIHolder<MainUIHolder>
 		};
 
 		UIEventListener.Get (missionbtn).onClick = (GameObject go) => {
-			new UFAction ("Action_FlashMissionMaps").PriorityHigh().PriorityHigh().Dispatch ();
+			new UFAction ("Action_FlashMissionMaps").PriorityHigh().Dispatch ();
 			new UFAction ("Action_ShowWindow").AddProp ("currentShow", "UI_mission01").PriorityHigh().Dispatch ();
 		};
 

@@ -158,7 +158,7 @@ public class MoneyCheck: UFMiddleware
                             FlurryLogger.Instance.First_Golds_Consume(FlurryType.Limited_Open_Box.ToString(), GameContextModel.Instance.GetSetupDayCount(), GameContextModel.Instance.GetCurrentCompleteMissionCount(), price);
                             
                             // This logs the balance before it is deducted on the next lines.
-                            FlurryLogger.Instance.LimitedOffer_Purchase(GameContextModel.Instance.golds, (int)LimitedTimeOfferStore.GetLeftTimeHour());
+                            FlurryLogger.Instance.LimitedOffer_Purchase(GameContextModel.Instance.golds, LimitedTimeOfferStore.GetLeftTimeHour());
                             SoundManager.Instance.PlayOneShot(SoundManager.Instance.fx_moneyout);
                             GameContextModel.Instance.golds -= price;
 							yield return UFDispatcher.RunCoroutine(Next(action));

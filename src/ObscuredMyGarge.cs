@@ -367,7 +367,7 @@ public class FluxShooting : MonoBehaviour
         UFStore<LevelUpStore>.Instance.Registered();
         UFStore<BloodsStore>.Instance.Registered();
         // The tutorial middleware is added only when runLevel is 0, the first level.
-        if (AIContext.Instance.runLevel == 0)
+        if (AIContext.Instance.runLevel == RunLevel.Start)
         {
             UFDispatcher.ApplyMiddleware(router, new TutManager());
         }

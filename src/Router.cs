@@ -567,22 +567,22 @@ public class LoadingUIHolder : UFUIHolder<LoadingUIHolder>{
 									txtmode.UILabel().alpha = 1;
 					    		}else{
 					    				EnableLoading();
-						    			GameObjectExtensions.Hide(txttarget);
-						    			GameObjectExtensions.Hide(txtmode);
+						    			txttarget.Hide();
+						    			txtmode.Hide();
 						    			txttarget.UILabel().alpha = 0;
 										txtmode.UILabel().alpha = 0;
 					    		}
 				    		}else{
 				    				EnableLoading();
-					    			GameObjectExtensions.Hide(txttarget);
-					    			GameObjectExtensions.Hide(txtmode);
+					    			txttarget.Hide();
+					    			txtmode.Hide();
 					    			txttarget.UILabel().alpha = 0;
 									txtmode.UILabel().alpha = 0;
 					    	}
 				    	}else{
 				    			EnableLoading();
-				    			GameObjectExtensions.Hide(txttarget);
-				    			GameObjectExtensions.Hide(txtmode);
+				    			txttarget.Hide();
+				    			txtmode.Hide();
 				    			txttarget.UILabel().alpha = 0;
 								txtmode.UILabel().alpha = 0;
 				    	}

@@ -53,10 +53,6 @@ public class SettingStore : UFStore<SettingStore>
 
     public override Dictionary<string, object> GetInitState()
     {
-        Dictionary<string, object> _StateMap = new Dictionary<string, object>()
-        {
-        };
-
-        return _StateMap;
+        return new Dictionary<string, object>();
     }
 }

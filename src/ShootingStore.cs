@@ -281,7 +281,7 @@ public class ShootingStore : UFStore<ShootingStore>
         // Values of gpToWm listing entries in the same order.
         int i = gpToWm.Keys.ToList().IndexOf(prevGun);
         gunID = prevGun;
-        gunPose = (GunPose)(int)Enum.Parse(typeof(GunPose), gpToWm.Values.ToList()[i].gun_pose);
+        gunPose = (GunPose)Enum.Parse(typeof(GunPose), gpToWm.Values.ToList()[i].gun_pose);
         GameContextModel.Instance.current_gun = gunID;
 
         currentCart = InfoModelHelper.GetWeaponCurrentLevelCart(gpToWm[gunID]);
@@ -341,14 +341,12 @@ public class ShootingStore : UFStore<ShootingStore>
     /// </summary>
     private WeaponInfoModel getWeaponModel(string id)
     {
-        var wm = StaticDataManager.Instance.Weapon.Data.Where(e => e.ID == id).First();
-        return wm;
+        return StaticDataManager.Instance.Weapon.Data.Where(e => e.ID == id).First();
     }
 
     private ItemInfoModel getItemInfoModel(string id)
     {
-        var item = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == id).First();
-        return item;
+        return StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == id).First();
     }
 
     /// <summary>
@@ -422,7 +420,7 @@ public class ShootingStore : UFStore<ShootingStore>
             GameContextModel.Instance.current_gun = GameContextModel.Instance.hero_gun1_ID;
             // The counts line up by position with the support items in the static ItemInfo order;
             // see supports_num below.
-            GameContextModel.Instance.list_own_supports_num = string.Concat("3,3,1,1,3");
+            GameContextModel.Instance.list_own_supports_num = "3,3,1,1,3";
         }
 
         // total_power is the sum of damage at the current level over the equipped guns only;
@@ -435,11 +433,11 @@ public class ShootingStore : UFStore<ShootingStore>
         if(string.IsNullOrEmpty(GameContextModel.Instance.current_gun) || !gpToWm.ContainsKey(GameContextModel.Instance.current_gun))
         {
             GameContextModel.Instance.current_gun = GameContextModel.Instance.hero_gun1_ID;
-            gunPose = (GunPose)(int)Enum.Parse(typeof(GunPose), gpToWm[GameContextModel.Instance.current_gun].gun_pose);
+            gunPose = (GunPose)Enum.Parse(typeof(GunPose), gpToWm[GameContextModel.Instance.current_gun].gun_pose);
         }
         else
         {
-            gunPose = (GunPose)(int)Enum.Parse(typeof(GunPose), gpToWm[GameContextModel.Instance.current_gun].gun_pose);
+            gunPose = (GunPose)Enum.Parse(typeof(GunPose), gpToWm[GameContextModel.Instance.current_gun].gun_pose);
         }
 
         forceCloseCountdown = false;
@@ -501,7 +499,7 @@ public class ShootingStore : UFStore<ShootingStore>
 
         // The sky light is set only at the Start run level; any other sky value leaves the light
         // as it was.
-        if ((int)AIContext.Instance.runLevel == (int)RunLevel.Start)
+        if (AIContext.Instance.runLevel == RunLevel.Start)
         {
             if (mim.sky == "dusk")
             {
@@ -588,7 +586,7 @@ public class ShootingStore : UFStore<ShootingStore>
                     // order; support entries come after them, so index i still points to the same
                     // gun.
                     gunID = gpToIIM.Values.ToList()[i].ID;
-                    gunPose = (GunPose)(int)Enum.Parse(typeof(GunPose), gpToWm.Values.ToList()[i].gun_pose);
+                    gunPose = (GunPose)Enum.Parse(typeof(GunPose), gpToWm.Values.ToList()[i].gun_pose);
                     GameContextModel.Instance.current_gun = gunID;
 
                     currentCart = InfoModelHelper.GetWeaponCurrentLevelCart(gpToWm[gunID]);
@@ -1013,7 +1011,7 @@ public class ShootingStore : UFStore<ShootingStore>
                 // hold it.
                 testGunWM = StaticDataManager.Instance.Weapon.Data.Where(e => e.ID == gunID).First();
                 testGunIIM = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == gunID).First();
-                gunPose = (GunPose)(int)Enum.Parse(typeof(GunPose), testGunWM.gun_pose);
+                gunPose = (GunPose)Enum.Parse(typeof(GunPose), testGunWM.gun_pose);
                 GameContextModel.Instance.current_gun = gunID;
 
                 bulletStr = "INF/INF";

@@ -125,8 +125,7 @@ public class ShopCrateItem {
 	}
 
 	public static DateTime GetNow(){
-		DateTime currentTime = DateTime.Now;
-		return currentTime;
+		return DateTime.Now;
 	}
 	
 	/// <summary>
@@ -149,8 +148,7 @@ public class ShopCrateItem {
 	/// </summary>
 	public static int GetLeftTimeProgress(DateTime finishTime){
 		TimeSpan leftTime = finishTime - GetNow();
-		int leftSec = (int)leftTime.TotalSeconds;
-		return leftSec;
+		return (int)leftTime.TotalSeconds;
 	}
 
 	/// <summary>

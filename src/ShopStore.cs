@@ -110,8 +110,7 @@ public class ShopStore : UFStore<ShopStore>
 			var weapon_currencyLv = InfoModelHelper.GetWeaponCurrentLevelUpPartCount(weapon_item);
 			// Item1 is how many of this weapon the player owns, and Item2 is the current level-up
 			// part count.
-			var tuple = new Tuple<int, int>(gun_count, weapon_currencyLv);
-			gunStates.Add(tuple);
+			gunStates.Add(new Tuple<int, int>(gun_count, weapon_currencyLv));
 		}
 	}
 
@@ -189,9 +188,8 @@ public class ShopStore : UFStore<ShopStore>
 				s = ShopCrateState.CanBuy;
 			}
 
-			Debug.Log((string)("#####:" + i + ":" + s));
-			var tuple = new Tuple<ItemInfoModel, ShopCrateState, int>(items[i], s, storageCount[i]);
-			crateStates.Add(tuple);
+			Debug.Log("#####:" + i + ":" + s);
+			crateStates.Add(new Tuple<ItemInfoModel, ShopCrateState, int>(items[i], s, storageCount[i]));
 		}
 	}
 

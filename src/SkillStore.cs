@@ -12,7 +12,7 @@ using System.Linq;
 /// </summary>
 public class SkillStore : UFStore<SkillStore>
 {
-	const int MaxPoints = 5;
+	public const int MaxPoints = 5;
 
 	[Binding]
 	List<ItemInfoModel> skills;

@@ -155,7 +155,7 @@ public class  SkillUIHolder : UFUIHolder<SkillUIHolder>
 				txtDescription.UILabel ().text = string.Format (SelectedSkill.tips, 1 * SelectedSkill.default_count);
                 txtDescription2.Hide();
             }
-            else if (skillState[SelectedSkill.ID].Item2 == 5)
+            else if (skillState[SelectedSkill.ID].Item2 == SkillStore.MaxPoints)
             {
 				txtDescription.UILabel ().text = string.Format (SelectedSkill.tips, skillState [SelectedSkill.ID].Item2 * SelectedSkill.default_count);
                 txtDescription2.Hide();

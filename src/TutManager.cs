@@ -1459,7 +1459,7 @@ public class TutManager : UFMiddleware {
         }
         // The HP drop happens before the one-second wait, so the health bar has already dropped
         // when the prompt appears.
-        GameObjectExtensions.GetCachedComponent<BattleAgent>(AIContext.Instance.Hero).BaseData.Hp -= 100;
+        AIContext.Instance.Hero.GetCachedComponent<BattleAgent>().BaseData.Hp -= 100;
         yield return new SimpleWaitForSeconds(1f);
         try
         {
@@ -1531,6 +1531,4 @@ public class TutManager : UFMiddleware {
         yield return new SimpleWaitForSeconds(3f);
         getMsgBox().Hide();
     }
-
-    private static Dictionary<string, int> crf;
 }

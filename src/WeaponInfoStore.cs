@@ -25,7 +25,6 @@ public class WeaponInfoStore : UFStore<WeaponInfoStore>
                     break;
                 }
                 item=action.Props["ShopItem"] as ItemInfoModel;
-                var currentID=item.ID;
                 // First throws if no weapon row has the item's Weapon_ID.
                 weapon=StaticDataManager.Instance.Weapon.Data.Where(e=>e.ID==item.Weapon_ID).First();
             
