@@ -246,9 +246,9 @@ public class AIContext : MonoBehaviour {
 		// These locals shadow the fields of the same name and are copied to them below.
 		int AllEnemyCount = spawnInfos.Where (e => e.type == SpawnType.Enemy.ToString ()).Select (e => e.enemy_count).Sum ();
 		int maxPart = spawnInfos.Where (e => e.type == SpawnType.Enemy.ToString ()).Select (e => e.part_index).Max ();
-		List<int> PartCount = new List<int> ();
+		List<int> PartEnemyCount = new List<int> ();
 		for (int i = 1; i <= maxPart; i++) {
-			PartCount.Add(spawnInfos.Where (e => e.type == SpawnType.Enemy.ToString ()).Where (e=>e.part_index == i).Select(e=>e.enemy_count).Sum());
+			PartEnemyCount.Add(spawnInfos.Where (e => e.type == SpawnType.Enemy.ToString ()).Where (e=>e.part_index == i).Select(e=>e.enemy_count).Sum());
 		}
 
 		List<int> PartTrashCount = new List<int> ();
@@ -261,9 +261,9 @@ public class AIContext : MonoBehaviour {
 		}
 
 		this.AllEnemyCount = AllEnemyCount;
-		this.PartEnemyCount = PartCount;
+		this.PartEnemyCount = PartEnemyCount;
 		this.LastEnemyCount = AllEnemyCount;
-		this.PartCount = PartCount.Count;
+		this.PartCount = PartEnemyCount.Count;
 		this.PartTrashCount = PartTrashCount;
 		this.MaxPart = maxPart;
 
@@ -430,23 +430,23 @@ public class AIContext : MonoBehaviour {
 
 				BattleAgent ba = enemy.GetCachedComponent<BattleAgent> ();
 				EnemyAnimationManager am = enemy.GetCachedComponent<EnemyAnimationManager> ();
-				var err = em.EnemyRes;
+				var enemyRes = em.EnemyRes;
 				am.AnimationComponent = model.GetCachedComponent<UnityEngine.Animation> ();
-				am.Idle = err.idle; 
-				am.Walk = err.walk;   
-				am.Run = err.run;  
-				am.Attacks = err.attacks;
-				am.Die = err.die;
-				am.Shakes = err.shakes;
-				am.SkillAnims = err.skillAnims;
+				am.Idle = enemyRes.idle; 
+				am.Walk = enemyRes.walk;   
+				am.Run = enemyRes.run;  
+				am.Attacks = enemyRes.attacks;
+				am.Die = enemyRes.die;
+				am.Shakes = enemyRes.shakes;
+				am.SkillAnims = enemyRes.skillAnims;
 
-				enemy.GetCachedComponent<DynamicNavMeshAgent> ().stoppingDistance = err.stopping_distance;
+				enemy.GetCachedComponent<DynamicNavMeshAgent> ().stoppingDistance = enemyRes.stopping_distance;
 				
 				// The enemy's navmesh comes from the MapPart whose Index matches the spawn's part.
 				// If no part matches, First throws.
-				GameObject navmesh = FindObjectsOfType (typeof(MapPart)).Select (e => e as MapPart).Where (e => e.Index == gei.SpawnInfo.part_index).First ().gameObject;
+				GameObject mapPart = FindObjectsOfType (typeof(MapPart)).Select (e => e as MapPart).Where (e => e.Index == gei.SpawnInfo.part_index).First ().gameObject;
 
-				enemy.GetCachedComponent<DynamicNavMeshAgent> ().navMeshData = navmesh.FindChildFirstLevel ("_NavMeshData_" + navmesh.name).GetCachedComponent<NavMeshData> ();
+				enemy.GetCachedComponent<DynamicNavMeshAgent> ().navMeshData = mapPart.FindChildFirstLevel ("_NavMeshData_" + mapPart.name).GetCachedComponent<NavMeshData> ();
 
 				ba.BaseData.Hp = ba.BaseData.HpLimit = enemyInfo.hp;
 				ba.BaseData.dmg = enemyInfo.atk;
@@ -786,29 +786,28 @@ public class AIContext : MonoBehaviour {
 
 	public void TrashOpened(GameObject trash){
 		int start = 0;
-		int end = 0;
+		int count = 0;
 
 		// Picks the slice of trash_n_opened that belongs to the current part. Parts are 1-based
 		// here, and PartTrashCount holds per-part counts, not running totals, so start sums the
-		// earlier parts. Example: with counts {2,3,4} and part 3, start is 5 and end is 4.
+		// earlier parts. Example: with counts {2,3,4} and part 3, start is 5 and count is 4.
 		if (currentPartIndex != 1 && currentPartIndex != MaxPart) {
 			start = PartTrashCount.Take (currentPartIndex - 1).Sum ();
-			end = PartTrashCount [currentPartIndex - 1];
+			count = PartTrashCount [currentPartIndex - 1];
 		} else if (currentPartIndex == 1 && currentPartIndex == MaxPart) {
 			start = 0;
-			end = TrashCount;
+			count = TrashCount;
 		} else if(currentPartIndex ==  1 && currentPartIndex != MaxPart) {
 			start = 0;
-			end = PartTrashCount [currentPartIndex - 1];
+			count = PartTrashCount [currentPartIndex - 1];
 		} else if(currentPartIndex != 1 && currentPartIndex == MaxPart) {
 			start = PartTrashCount.Take (currentPartIndex - 1).Sum ();
-			end = PartTrashCount [currentPartIndex - 1];
+			count = PartTrashCount [currentPartIndex - 1];
 		}
-		// Checks the trash_n_opened flags from start onward, and the part counts as opened only
-		// when none is false. Take(end) uses end as a count, not an index. A range with no entries
-		// also counts as opened.
+		// Checks count trash_n_opened flags from start, and the part counts as opened only when
+		// none is false. A range with no entries also counts as opened.
 		CurrentTrashOpened [currentPartIndex - 1] = 
-			GameContextModel.Instance.trash_n_opened.Skip (start).Take (end).
+			GameContextModel.Instance.trash_n_opened.Skip (start).Take (count).
 			Where (e => e == false).Count () == 0;
 	}
 

@@ -213,13 +213,13 @@ public class BalanceStore : UFStore<BalanceStore>
 
 				var own_list = StringHelper.GetSplitList(GameContextModel.Instance.list_own_guns, ",");
 				var crates_list = StringHelper.GetSplitList(GameContextModel.Instance.og_box_list, ",");
-				var crateInit = StaticDataManager.Instance.ItemInfo.Data.Where (e => e.type == "crate").Select (e => e.ID).ToList ();
+				var crateIds = StaticDataManager.Instance.ItemInfo.Data.Where (e => e.type == "crate").Select (e => e.ID).ToList ();
 				var cratesCount = StringHelper.GetSplitList(GameContextModel.Instance.crates_storage_count, ",").Select(e => int.Parse(e)).ToList(); // 壳子数量
 
 				// Each dropped crate ID adds one to the count at its index among "crate" items; an
 				// ID not in that list gives index -1 and throws.
 				for (int i = 0; i < crates_list.Count; i++) {
-					int index = crateInit.IndexOf (crates_list [i]);
+					int index = crateIds.IndexOf (crates_list [i]);
 					cratesCount [index]++;
 				}
 				GameContextModel.Instance.crates_storage_count = StringHelper.JoinList(cratesCount, ",");

@@ -783,13 +783,13 @@ public class BalanceUIHolder : UFUIHolder<BalanceUIHolder>
 		{
 			// Cash counts up in steps of a tenth of the total, at least 1, so a large sum takes
 			// about ten frames; e.g. 250 goes up by 25 each frame.
-			int x = cash_num_limit / 10;
-			if(x<=1)
+			int step = cash_num_limit / 10;
+			if(step<=1)
 			{
-				x = 1;
+				step = 1;
 			}
 			
-			cash_num+=x;
+			cash_num+=step;
 			
 			// Integer division can make the last step overshoot, so the count is clamped to the
 			// total.

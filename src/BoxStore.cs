@@ -64,7 +64,7 @@ public class BoxStore : UFStore<BoxStore>
 		thingNum = Mathf.Abs (rewards.First ().sample);
 		var isBack = rewards.First ().sample > 0;
 
-		int bs = 0;
+		int kind = 0;
 
 		// A "package" result recurses into the reward rows keyed by its value, and its draws are
 		// added to the same lists.
@@ -74,18 +74,18 @@ public class BoxStore : UFStore<BoxStore>
 		{
 			var info = newrewards [i];
 			if (info.type == "package") {
-				bs = 0;
+				kind = 0;
 				randomBox (StaticDataManager.Instance.RewardInfo.Data.Where(e => e.key == info.value).ToList());
 			}
 			else if(info.type == "bucks")
 			{
-				bs = 1;
+				kind = 1;
 				var item = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == info.ItemInfo_ID).First();
 				// Random.Range on ints excludes the upper bound, so max+1 makes max reachable. For
 				// example, min 5 and max 10 gives 5 through 10.
 				var num = UnityEngine.Random.Range(info.min,info.max+1);
 
-				bucks.Add(new Tuple<int,ItemInfoModel,int,int>(bs,item,num,0));
+				bucks.Add(new Tuple<int,ItemInfoModel,int,int>(kind,item,num,0));
 
                 // Analytics are attributed to the screen that was showing before the crate opened.
                 // Any other screen is not logged.
@@ -109,10 +109,10 @@ public class BoxStore : UFStore<BoxStore>
             }
 			else if(info.type == "golds")
 			{
-				bs = 2;
+				kind = 2;
 				var item = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == info.ItemInfo_ID).First();
 				var num = UnityEngine.Random.Range(info.min,info.max+1);
-				golds.Add(new Tuple<int,ItemInfoModel,int,int>(bs,item,num,0));
+				golds.Add(new Tuple<int,ItemInfoModel,int,int>(kind,item,num,0));
 
                 if (UIRouter.Instance.GetPrevShow() == "UI_shop01")
                 {
@@ -134,7 +134,7 @@ public class BoxStore : UFStore<BoxStore>
             }
 			else if(info.type == "weapon")
 			{
-				bs = 3;
+				kind = 3;
 
 				Debug.Log("%%%"+info.ItemInfo_ID);
 				var item = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == info.ItemInfo_ID).First();
@@ -143,11 +143,11 @@ public class BoxStore : UFStore<BoxStore>
 
 				// Weapons of any rank other than 1, 2 or 3 are dropped and never granted.
 				if (item.rank == 1) {
-					weapons1.Add(new Tuple<int,ItemInfoModel,int,int>(bs,item,num,InfoModelHelper.GetWeaponCount(item)));
+					weapons1.Add(new Tuple<int,ItemInfoModel,int,int>(kind,item,num,InfoModelHelper.GetWeaponCount(item)));
 				} else if (item.rank == 2) {
-					weapons2.Add(new Tuple<int,ItemInfoModel,int,int>(bs,item,num,InfoModelHelper.GetWeaponCount(item)));
+					weapons2.Add(new Tuple<int,ItemInfoModel,int,int>(kind,item,num,InfoModelHelper.GetWeaponCount(item)));
 				} else if (item.rank == 3) {
-					weapons3.Add(new Tuple<int,ItemInfoModel,int,int>(bs,item,num,InfoModelHelper.GetWeaponCount(item)));
+					weapons3.Add(new Tuple<int,ItemInfoModel,int,int>(kind,item,num,InfoModelHelper.GetWeaponCount(item)));
 				}
 			}
 		}

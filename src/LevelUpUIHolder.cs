@@ -45,8 +45,8 @@ public class LevelUpUIHolder : UFUIHolder<LevelUpUIHolder>
 		UIEventListener.Get(receive).onClick = delegate(GameObject go)
 		{
 			// Looks up the reward item again from the table; First throws if the ID is missing.
-			var item1 = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == levelup.ItemInfo_ID).First();
-			MoneyIconBoxManager.Play (root, item1.icon, levelup.count);
+			var rewardItem = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == levelup.ItemInfo_ID).First();
+			MoneyIconBoxManager.Play (root, rewardItem.icon, levelup.count);
 
 			// 切换回去显示的东西
 			new UFAction("Action_ShowWindow")

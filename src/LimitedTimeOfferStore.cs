@@ -33,10 +33,10 @@ public class LimitedTimeOfferStore : UFStore<LimitedTimeOfferStore>
 		// culture's format, which DateTime.Parse reads back.
 		if (string.IsNullOrEmpty (GameContextModel.Instance.limited_offer_finish_time)) {
 
-			var str = GetNow().AddDays (2);
-			GameContextModel.Instance.limited_offer_finish_time = str.ToString();
+			var finishTime = GetNow().AddDays (2);
+			GameContextModel.Instance.limited_offer_finish_time = finishTime.ToString();
 
-			return str;
+			return finishTime;
 		} else {
 
 			return DateTime.Parse (GameContextModel.Instance.limited_offer_finish_time);

@@ -62,8 +62,8 @@ public class MainUIHolder:UFUIHolder<MainUIHolder>
 	/// </summary>
 	public override void Init ()
 	{
-		GameObject root = GameObject.Find ("UIRoot");
-		Main=root.FindChild ("UI_main01");
+		GameObject uiRoot = GameObject.Find ("UIRoot");
+		Main=uiRoot.FindChild ("UI_main01");
 		Setting=GetRoot().FindChild("setting_button");
 		Achievement=GetRoot().FindChild("achievement");
 		DailyBonus=GetRoot().FindChild("daily");

@@ -49,10 +49,10 @@ public class ResetSkillHolder : UFUIHolder<ResetSkillHolder> {
 	private IEnumerator OnUpdate(Dictionary<string, object> state)
 	{
 		// The price currency's icon is looked up by using buy_price_type as an item ID.
-		var rs = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == "reset_01").First();
-		var c = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == rs.buy_price_type).First();
-		currency.UISprite ().spriteName = c.icon;
-		txtmoney.UILabel ().text = rs.buy_price.ToString ();
+		var resetItem = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == "reset_01").First();
+		var currencyItem = StaticDataManager.Instance.ItemInfo.Data.Where(e => e.ID == resetItem.buy_price_type).First();
+		currency.UISprite ().spriteName = currencyItem.icon;
+		txtmoney.UILabel ().text = resetItem.buy_price.ToString ();
 		yield return 0;
 	}
 

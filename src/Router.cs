@@ -488,10 +488,10 @@ public class LoadingUIHolder : UFUIHolder<LoadingUIHolder>{
                                     private GameObject loading_circle;
 
 				    public override void Init(){
-				    	var rootRoot = GameObject.Find("UIRootLoading");
+				    	var uiRootLoading = GameObject.Find("UIRootLoading");
                                         // The root is looked up under UIRootLoading instead of
                                         // being found by name anywhere in the scene.
-                                        root = rootRoot.FindChild("UI_loading01");
+                                        root = uiRootLoading.FindChild("UI_loading01");
 				    	txttaptostart = GetRoot().FindChild("txttaptostart");
 				    	loading = GetRoot().FindChild("loading");
 				    	txttarget = GetRoot().FindChild("txttarget");

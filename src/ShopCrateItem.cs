@@ -58,18 +58,18 @@ public class ShopCrateItem {
 
 		UIEventListener.Get(this.infoicon).onClick = (go) => {
 			// Defaults to crate 1 info, so an index outside 0..2 still shows a dialog.
-			string processFinishPacketInfo = GameContextModel.crate1_info;
+			string crateInfo = GameContextModel.crate1_info;
 			if(this.index == 0){
-				processFinishPacketInfo = GameContextModel.crate1_info;
+				crateInfo = GameContextModel.crate1_info;
 			}else if(this.index == 1){
-				processFinishPacketInfo = GameContextModel.crate2_info;
+				crateInfo = GameContextModel.crate2_info;
 			}else if(this.index == 2){
-				processFinishPacketInfo = GameContextModel.crate3_info;
+				crateInfo = GameContextModel.crate3_info;
 			}
 			new UFAction("Action_HideShop3DBox").NotFilter().PriorityHigh().Dispatch();
 			new UFAction("Action_ShowDialogWithAnim")
 				.AddProp("currentShow", "UI_shopinfo01")
-				.AddProp("ShopItem",processFinishPacketInfo)
+				.AddProp("ShopItem",crateInfo)
 				.PriorityHigh()
 				.NotFilter()
 				.Dispatch();
@@ -146,7 +146,7 @@ public class ShopCrateItem {
 	/// <summary>
 	/// Returns whole seconds left, truncated toward zero, and negative once finishTime has passed.
 	/// </summary>
-	public static int GetLeftTimeProgress(DateTime finishTime){
+	public static int GetLeftSeconds(DateTime finishTime){
 		TimeSpan leftTime = finishTime - GetNow();
 		return (int)leftTime.TotalSeconds;
 	}
@@ -248,11 +248,11 @@ public class ShopCrateItem {
 			this.txttime.UILabel().text = GetLeftTime(crateFinishTime);
 			// Fill is the fraction of time remaining, for example 1800 s left of 7200 s gives
 			// 0.25.
-			this.timeprogress.UISprite().fillAmount = GetLeftTimeProgress(crateFinishTime)*1f/GameContextModel.Instance.GetCrateTime(state.Item1);
+			this.timeprogress.UISprite().fillAmount = GetLeftSeconds(crateFinishTime)*1f/GameContextModel.Instance.GetCrateTime(state.Item1);
 			// The price is recomputed only on exact 600-second marks or when no price is set yet,
 			// so the shown cost steps down in ten-minute increments. For example, 0.25 of a finish
 			// price of 40 gives 10. It never drops below 1.
-			if(GetLeftTimeProgress(crateFinishTime)%600 == 0 || this.price == 0){
+			if(GetLeftSeconds(crateFinishTime)%600 == 0 || this.price == 0){
 				this.price = (int)(state.Item1.finish_price*this.timeprogress.UISprite().fillAmount);
 				if (this.price <= 0) {
 					this.price = 1;

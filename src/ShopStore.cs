@@ -107,10 +107,10 @@ public class ShopStore : UFStore<ShopStore>
 			var weapon_item = weaponItems[i];
 			var weapon_level = InfoModelHelper.GetWeaponLevel(weapon_item);
 			var gun_count = InfoModelHelper.GetWeaponCount(weapon_item);
-			var weapon_currencyLv = InfoModelHelper.GetWeaponCurrentLevelUpPartCount(weapon_item);
+			var levelUpPartCount = InfoModelHelper.GetWeaponCurrentLevelUpPartCount(weapon_item);
 			// Item1 is how many of this weapon the player owns, and Item2 is the current level-up
 			// part count.
-			gunStates.Add(new Tuple<int, int>(gun_count, weapon_currencyLv));
+			gunStates.Add(new Tuple<int, int>(gun_count, levelUpPartCount));
 		}
 	}
 

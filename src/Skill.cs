@@ -6,7 +6,7 @@ using UnityEngine;
 /// <summary>
 /// A skill an agent casts. Item skills act at once: skill_passive_addhp gives the hero the HP of
 /// the player's level, skill_bang (an exploding car) takes the car's dmg from every monster within
-/// its dmg_range. Support skills come from the support's Weapon row (itemId): skill_heal gives the
+/// its dmg_range. Support skills come from the support's Weapon row (weaponId): skill_heal gives the
 /// hero its dmg back; the others are put down where the hero stands and hit monsters within the
 /// support's distance, each for the amount the weapon screen shows for it: the sentry
 /// (skill_guntower) the nearest one and the fire trap (skill_firetrap) every one, at the support's
@@ -20,7 +20,7 @@ public class Skill
 	private static Dictionary<string, ImpactContext> contexts = new Dictionary<string, ImpactContext>();
 
 	private string skillId;
-	private string itemId;
+	private string weaponId;
 
 	public Skill(string skillId, SkillCastorType castor) : this(skillId, null, castor)
 	{
@@ -29,10 +29,10 @@ public class Skill
 	/// <summary>
 	/// The castor (an item or a support) follows from the skill itself, so it is not kept.
 	/// </summary>
-	public Skill(string skillId, string itemId, SkillCastorType castor)
+	public Skill(string skillId, string weaponId, SkillCastorType castor)
 	{
 		this.skillId = skillId;
-		this.itemId = itemId;
+		this.weaponId = weaponId;
 	}
 
 	public static void ClearCache()
@@ -74,12 +74,12 @@ public class Skill
 
 	private WeaponInfoModel weapon()
 	{
-		return StaticDataManager.Instance.Weapon.Data.Where(e => e.ID == itemId).First();
+		return StaticDataManager.Instance.Weapon.Data.Where(e => e.ID == weaponId).First();
 	}
 
 	private ImpactContext impact()
 	{
-		if (!contexts.ContainsKey(itemId))
+		if (!contexts.ContainsKey(weaponId))
 		{
 			ImpactContext context = new ImpactContext();
 			context.dmg = InfoModelHelper.GetWeaponCurrentLevelDmg(weapon());
@@ -87,9 +87,9 @@ public class Skill
 			context.total_power = GameContextModel.Instance.total_power;
 			context.skill_weapon_dmg_increase = GameContextModel.Instance.skill_weapon_dmg_increase;
 			context.skill_item_dmg_increase = GameContextModel.Instance.skill_item_dmg_increase;
-			contexts[itemId] = context;
+			contexts[weaponId] = context;
 		}
-		return contexts[itemId];
+		return contexts[weaponId];
 	}
 
 	/// <summary>

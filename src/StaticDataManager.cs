@@ -46,8 +46,8 @@ public class StaticDataManager
 	private static StaticDataTable<T> Load<T>(string table)
 	{
 		string json = Resources.Load<TextAsset>("Data/" + table).text;
-		var table1 = new StaticDataTable<T>();
-		table1.Data = JsonSerializer.Deserialize<List<T>>(json, new JsonSerializerOptions { IncludeFields = true });
-		return table1;
+		var loaded = new StaticDataTable<T>();
+		loaded.Data = JsonSerializer.Deserialize<List<T>>(json, new JsonSerializerOptions { IncludeFields = true });
+		return loaded;
 	}
 }

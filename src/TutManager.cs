@@ -1329,11 +1329,11 @@ public class TutManager : UFMiddleware {
                 // frames, clockwise.
                 t -= 2 * 1.5f * 0.01f;
                 var screenPos = UICamera.currentCamera.WorldToScreenPoint(fingerTarget.transform.position);
-                Vector2 screenPos2 = new Vector2(screenPos.x / Screen.width, screenPos.y / Screen.height) + fingerOffset;
+                Vector2 circleCenter = new Vector2(screenPos.x / Screen.width, screenPos.y / Screen.height) + fingerOffset;
                 // The cosine term is scaled by height/width so the circle stays round on screen;
                 // the radius is 0.1 of screen height. For example, on 960x640 the x radius is
                 // 0.0667 of width.
-                getFinger().GetCachedComponent<UIAnchor>().relativeOffset = screenPos2 + new Vector2(Mathf.Cos(t) / Screen.width * Screen.height, Mathf.Sin(t)) * 0.1f;
+                getFinger().GetCachedComponent<UIAnchor>().relativeOffset = circleCenter + new Vector2(Mathf.Cos(t) / Screen.width * Screen.height, Mathf.Sin(t)) * 0.1f;
             }
             else
             {
