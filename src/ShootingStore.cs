@@ -177,7 +177,7 @@ public class ShootingStore : UFStore<ShootingStore>
         // The flag is cleared here, not where it is set, so one request stops only the reload
         // running now.
         forceCloseCountdown = false;
-        @_.Log("countdown:", gunID);
+        _.Log("countdown:", gunID);
 
         yield return EmitChange();
 
@@ -1000,7 +1000,7 @@ public class ShootingStore : UFStore<ShootingStore>
 
                 gunID = GameContextModel.Instance.hero_test_gun_ID;
 
-                @_.Log("Action_UseTestGun:", gunID);
+                _.Log("Action_UseTestGun:", gunID);
 
                 if (isColdTime)
                 {
